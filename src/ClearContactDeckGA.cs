@@ -1,0 +1,6 @@
+/// <summary>
+/// Marker action with no data.
+/// </summary>
+public class ClearContactDeckGA : GameAction
+{
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Marker action with no data.
+/// </summary>
+public class DefeatGA : GameAction
+{
+}

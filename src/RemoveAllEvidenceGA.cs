@@ -1,0 +1,6 @@
+/// <summary>
+/// Game action for removing all evidence
+/// </summary>
+public class RemoveAllEvidenceGA : GameAction
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Game action for removing all keys
+/// </summary>
+public class RemoveAllKeysGA : GameAction
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Game action for removing a key
+/// </summary>
+public class RemoveKeyGA : GameAction
+{
+}

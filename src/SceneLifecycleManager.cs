@@ -1,0 +1,19 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using DG.Tweening;
+
+public class SceneLifecycleManager : MonoBehaviour
+{
+    /// <summary>
+    /// Only scenes whose name contains "MOTD" trigger the cleanup. DOTween.KillAll stops every
+    /// tween, including those of objects still loaded.
+    /// </summary>
+    private void OnSceneUnloaded(Scene scene)
+    {
+        if (scene.name.Contains("MOTD"))
+        {
+            DOTween.KillAll();
+            System.GC.Collect();
+        }
+    }
+}
