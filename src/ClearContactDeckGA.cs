@@ -3,4 +3,5 @@
 /// </summary>
 public class ClearContactDeckGA : GameAction
 {
+	public ClearContactDeckGA() {}
 }
