@@ -22,6 +22,7 @@ public class DamageSystem : Singleton<DamageSystem>
 
         //  настройка системы лечения
         ActionSystem.AttachPerformer<HealHealthGA>(HealHealthPerformer);
+        ActionSystem.AttachPerformer<ApplyBurnGA>(ApplyBurnPerformer);
 
         // Подписка на реакцию для врага
         ActionSystem.SubscribeReaction<EnemyTurnGA>(EnemyTurnPostReaction, ReactionTiming.POST);
@@ -33,6 +34,7 @@ public class DamageSystem : Singleton<DamageSystem>
         // performer behind.
         ActionSystem.DetachPerformer<DealDamageGA>();
         ActionSystem.DetachPerformer<HealHealthGA>();
+        ActionSystem.DetachPerformer<ApplyBurnGA>();
         ActionSystem.UnsubscribeReaction<EnemyTurnGA>(EnemyTurnPostReaction, ReactionTiming.POST);
     }
 
@@ -132,6 +134,17 @@ public class DamageSystem : Singleton<DamageSystem>
                 }
             }
         }
+    }
+
+    /// <summary>
+    /// Burn, poison and sickness ticks hurt through a DealDamageGA without a caster, so they show
+    /// the hit number, reach the map enemy and can kill like any damage.
+    /// </summary>
+    private IEnumerator ApplyBurnPerformer(ApplyBurnGA applyBurnGA)
+    {
+        var targets = new System.Collections.Generic.List<CombatantView> { applyBurnGA.Target };
+        ActionSystem.Instance.AddReaction(new DealDamageGA(applyBurnGA.BurnDamage, targets, null, DamageType.None));
+        yield return null;
     }
 
     /// <summary>

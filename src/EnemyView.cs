@@ -48,7 +48,7 @@ public class EnemyView : CombatantView
 
         // RandomSingle plans one random action. Any other type plans every action in the set, in
         // order.
-        if (currentSet.selectionType == EnemyActionSelectionType.RandomSingle)
+        if (currentSet.selectionType == ActionSelectionType.RandomSingle)
         {
             EnemyAction randomAction = currentSet.actions[UnityEngine.Random.Range(0, currentSet.actions.Count)];
             plannedActions.Add(randomAction);

@@ -1,0 +1,7 @@
+/// <summary>
+/// Special ability of a map enemy type; enemies have none.
+/// </summary>
+public enum AbilityType
+{
+    None
+}

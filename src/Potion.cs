@@ -1,0 +1,34 @@
+using System;
+
+/// <summary>
+/// One potion the hero carries. A new potion is full (MaxCharges); each use spends one charge, and
+/// charges never go above MaxCharges. InstanceId tells apart two potions of the same PotionData.
+/// </summary>
+public class Potion
+{
+    public PotionData Data { get; private set; }
+    public int CurrentCharges { get; private set; }
+    public string InstanceId { get; private set; }
+
+    public Potion(PotionData data)
+    {
+        Data = data;
+        CurrentCharges = data.MaxCharges;
+        InstanceId = Guid.NewGuid().ToString();
+    }
+
+    public bool CanUse()
+    {
+        return CurrentCharges > 0;
+    }
+
+    public void Use()
+    {
+        CurrentCharges--;
+    }
+
+    public void AddCharge(int amount)
+    {
+        CurrentCharges = Math.Min(CurrentCharges + amount, Data.MaxCharges);
+    }
+}
