@@ -1,5 +1,5 @@
 /// <summary>
-/// Kind of damage a hit deals; a Bludgeoning blow shakes the target and plays its hurt sound.
+/// Kind of damage a hit deals; a Bludgeoning blow makes the target flinch and plays its hurt sound.
 /// </summary>
 public enum DamageType
 {
