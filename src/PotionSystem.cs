@@ -212,7 +212,7 @@ public class PotionSystem : Singleton<PotionSystem>
         else
         {
             PhaseManager phaseManager = PhaseManager.Instance;
-            if (phaseManager.GetCurrentPhase() != PhaseManager.GamePhase.PlayerPhase)
+            if (phaseManager.GetCurrentPhase() != GamePhase.PlayerPhase)
             {
                 Debug.Log("Зелье недоступно: не фаза игрока в эксплоринге");
                 return false;

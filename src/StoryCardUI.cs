@@ -51,7 +51,7 @@ public class StoryCardUI : MonoBehaviour, IPointerEnterHandler, IPointerExitHand
         // ResourcesSystem and shows 0 when that is absent.
         if (currentStoryCard != null && currentStoryCard.RequiredEvidence > 0)
         {
-            int currentEvidence = Singleton<ResourcesSystem>.Instance?.Evidence ?? 0;
+            int currentEvidence = Singleton<graphtest.ResourcesSystem>.Instance?.Evidence ?? 0;
             evidenceText.text = $"Улики: {currentEvidence}/{currentStoryCard.RequiredEvidence}";
             evidenceText.gameObject.SetActive(true);
         }

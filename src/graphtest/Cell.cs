@@ -35,7 +35,8 @@ namespace graphtest
 			South,
 			SouthWest,
 			West,
-			NorthWest
+			NorthWest,
+			None
 		}
 
 		public Direction spawnDirection = Direction.North;

@@ -10,7 +10,7 @@ namespace graphtest
     /// </summary>
     public class Enemy : MonoBehaviour
     {
-        public EnemyData data;
+        public global::EnemyData data;
         public Cell currentCell;
         public int currentHealth;
 

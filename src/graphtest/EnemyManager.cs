@@ -11,7 +11,7 @@ namespace graphtest
     public class EnemyManager : Singleton<EnemyManager>
     {
         [SerializeField] private GameObject enemyPrefab;
-        [SerializeField] private EnemyData[] enemyDatas;
+        [SerializeField] private global::EnemyData[] enemyDatas;
         [SerializeField] private MatchSetupSystem matchSetup;
         [Header("Enemy Phase UI")]
         [SerializeField] private EnemyPhaseUIController enemyPhaseUIController;
@@ -19,7 +19,7 @@ namespace graphtest
         /// Data used by SpawnEnemyAtCell(Cell); SetEnemyType changes it, and Start seeds it with
         /// the first entry.
         /// </summary>
-        private EnemyData nextEnemy;
+        private global::EnemyData nextEnemy;
 
         private List<Enemy> allEnemies = new List<Enemy>();
         public IReadOnlyList<Enemy> AllEnemies => allEnemies;
@@ -105,7 +105,7 @@ namespace graphtest
             GameObject enemyObj = Instantiate(enemyPrefab);
             Enemy enemy = enemyObj.GetComponent<Enemy>();
 
-            EnemyData randomData = enemyDatas[Random.Range(0, enemyDatas.Length)];
+            global::EnemyData randomData = enemyDatas[Random.Range(0, enemyDatas.Length)];
             enemy.data = randomData;
 
             // MoveToCell registers the enemy with the cell right away, so later cell counts in the
@@ -114,7 +114,7 @@ namespace graphtest
             allEnemies.Add(enemy);
         }
 
-        public void SetEnemyType(EnemyData enemyData)
+        public void SetEnemyType(global::EnemyData enemyData)
         {
             nextEnemy = enemyData;
         }
@@ -145,7 +145,7 @@ namespace graphtest
         /// <summary>
         /// The passed data is used as is; a null spawnEnemy is not rejected here.
         /// </summary>
-        public void SpawnEnemyAtCell(EnemyData spawnEnemy, Cell cell)
+        public void SpawnEnemyAtCell(global::EnemyData spawnEnemy, Cell cell)
         {
             if (enemyPrefab == null || enemyDatas.Length == 0) return;
 
@@ -288,7 +288,7 @@ namespace graphtest
                 yield return null;
                 yield break;
             }
-            List<EnemyData> enemyDatas = new List<EnemyData>();
+            List<global::EnemyData> enemyDatas = new List<global::EnemyData>();
             
             // A copy, so changes the battle makes to the list do not alter the caller's list.
             List<Enemy> enemiesToRemove = new List<Enemy>(enemies);
