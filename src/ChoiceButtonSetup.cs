@@ -417,7 +417,7 @@ public class ChoiceButtonSetup : MonoBehaviour
         }
     }
     
-    private int GetSkillValue(HeroData heroData, SkillType skillType)
+    public static int GetSkillValue(HeroData heroData, SkillType skillType)
     {
         return skillType switch
         {

@@ -68,6 +68,7 @@ public class ExtendedEventCardSystem : Singleton<ExtendedEventCardSystem>
         ActionSystem.AttachPerformer<AddCardsToContactDeckGA>(AddCardsToContactDeckPerformer);
         ActionSystem.AttachPerformer<LoadSceneGA>(LoadScenePerformer);
         ActionSystem.AttachPerformer<ExecuteUnityEventsGA>(ExecuteUnityEventsPerformer);
+        ActionSystem.AttachPerformer<SkillCheckGA>(SkillCheckPerformer);
     }
 
     private void OnDisable()
@@ -82,6 +83,7 @@ public class ExtendedEventCardSystem : Singleton<ExtendedEventCardSystem>
         ActionSystem.DetachPerformer<AddCardsToContactDeckGA>();
         ActionSystem.DetachPerformer<LoadSceneGA>();
         ActionSystem.DetachPerformer<ExecuteUnityEventsGA>();
+        ActionSystem.DetachPerformer<SkillCheckGA>();
     }
 
     /// <summary>
@@ -545,6 +547,37 @@ public class ExtendedEventCardSystem : Singleton<ExtendedEventCardSystem>
         {
             Debug.LogError($"UnityEventsManager не найден! Не удалось выполнить событие: {executeEventsGA.EventID}");
             yield return null;
+        }
+    }
+
+    /// <summary>
+    /// Rolls one die per point of the hero's skill, at least one, as a choice's own skill check
+    /// does; the success or failure actions then run as reactions of this action.
+    /// </summary>
+    private IEnumerator SkillCheckPerformer(SkillCheckGA skillCheckGA)
+    {
+        HeroData playerHero = graphtest.GameManager.Instance.player.heroData;
+        int diceCount = Mathf.Max(1, ChoiceButtonSetup.GetSkillValue(playerHero, skillCheckGA.SkillType));
+
+        bool rollCompleted = false;
+        int totalRoll = 0;
+        DiceManager.Instance.RollMultipleDice(diceCount, (diceList) =>
+        {
+            totalRoll = DiceManager.Instance.CalculateTotal(diceList);
+            rollCompleted = true;
+        });
+        yield return new WaitUntil(() => rollCompleted);
+
+        bool success = totalRoll >= skillCheckGA.Difficulty;
+        Debug.Log($"Skill check {skillCheckGA.SkillType}: {totalRoll} against difficulty {skillCheckGA.Difficulty}, success: {success}");
+        DiceManager.Instance.ShowRollResult(success, totalRoll);
+        yield return new WaitForSeconds(2f);
+
+        List<GameAction> actionsToExecute = success ? skillCheckGA.SuccessActions : skillCheckGA.FailureActions;
+        if (actionsToExecute == null) yield break;
+        foreach (GameAction gameAction in actionsToExecute)
+        {
+            ActionSystem.Instance.AddReaction(gameAction);
         }
     }
 

@@ -4,6 +4,9 @@ using DG.Tweening;
 
 public class SceneLifecycleManager : MonoBehaviour
 {
+    private void OnEnable() => SceneManager.sceneUnloaded += OnSceneUnloaded;
+    private void OnDisable() => SceneManager.sceneUnloaded -= OnSceneUnloaded;
+
     /// <summary>
     /// Only scenes whose name contains "MOTD" trigger the cleanup. DOTween.KillAll stops every
     /// tween, including those of objects still loaded.
