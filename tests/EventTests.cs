@@ -272,7 +272,10 @@ public class EventTests : System.IDisposable
         var player = new GameObject("Player").AddComponent<graphtest.Player>();
         player.heroData = ScriptableObject.CreateInstance<HeroData>();
         SetProperty(player.heroData, nameof(HeroData.Strength), 3);
-        new GameObject("GameManager").AddComponent<graphtest.GameManager>().player = player;
+        var gameManager = new GameObject("GameManager").AddComponent<graphtest.GameManager>();
+        gameManager.player = player;
+        // Its Start brings up the board, which this scene does not have.
+        gameManager.enabled = false;
     }
 
     private static (MarkGA success, MarkGA failure) PerformSkillCheck(int difficulty)
