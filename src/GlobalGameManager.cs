@@ -62,6 +62,9 @@ public class GlobalGameManager : Singleton<GlobalGameManager>
         // hero.Deck.
         CurrentDeck = new List<CardData>(hero.Deck);
         Potions.Clear();
+        // Markers and one-time choices of an earlier run in this session do not carry over.
+        DecisionManager.Instance?.ResetMarkers();
+        ChoiceStateManager.Instance?.ResetAllChoices();
         SaveSlot = 0; // Start fresh - this is a new game
         
         Debug.Log($"New game initialized with hero: {hero.Name}");

@@ -89,9 +89,10 @@ public class Options : MonoBehaviour
             string option = resolutions[i].width + " x " + resolutions[i].height;
             options.Add(option);
 
-            // If the current screen size is not in the list, index 0 is preselected.
-            if (resolutions[i].width == Screen.currentResolution.width &&
-                resolutions[i].height == Screen.currentResolution.height)
+            // The saved size, else the current one, is preselected (index 0 if not in the list):
+            // setting the value below calls SetResolution, which saves the preselected size.
+            if (resolutions[i].width == PlayerPrefs.GetInt(ResolutionWidth, Screen.currentResolution.width) &&
+                resolutions[i].height == PlayerPrefs.GetInt(ResolutionHeight, Screen.currentResolution.height))
             {
                 currentResolutionIndex = i;
             }

@@ -261,8 +261,8 @@ public class PhaseManager : Singleton<PhaseManager>
             yield return new WaitForSeconds(0.6f); 
         }
 
-        // ChaosManager's own delayed check tests the same condition. This branch resolves the
-        // intrigue and skips the contact card.
+        // ChaosManager's own delayed check tests the same condition and, running first, resolves
+        // the intrigue; the next branch then waits for its event and skips the contact card.
         if (Singleton<StoryManager>.Instance != null && Singleton<StoryManager>.Instance.HasActiveIntrigue() &&
             ChaosManager.Instance.GetCurrentChaos() >= ChaosManager.Instance.GetMaxChaos())
         {
@@ -276,6 +276,10 @@ public class PhaseManager : Singleton<PhaseManager>
             yield return new WaitUntil(() => !Singleton<EventStateManager>.Instance.IsEventActive);
             Debug.Log("Специальное событие интриги завершено");
             Debug.Log("Карта козней разрешена - пропускаем карту контакта");
+        }
+        else if (Singleton<EventStateManager>.Instance.IsEventActive)
+        {
+            yield return new WaitUntil(() => !Singleton<EventStateManager>.Instance.IsEventActive);
         }
         else
         {

@@ -1,8 +1,8 @@
 using System;
 
 /// <summary>
-/// One potion the hero carries. A new potion is full (MaxCharges); each use spends one charge, and
-/// charges never go above MaxCharges. InstanceId tells apart two potions of the same PotionData.
+/// One potion the hero carries. A new potion is full (MaxCharges) and each use spends one charge.
+/// InstanceId tells apart two potions of the same PotionData.
 /// </summary>
 public class Potion
 {
@@ -25,10 +25,5 @@ public class Potion
     public void Use()
     {
         CurrentCharges--;
-    }
-
-    public void AddCharge(int amount)
-    {
-        CurrentCharges = Math.Min(CurrentCharges + amount, Data.MaxCharges);
     }
 }

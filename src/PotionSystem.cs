@@ -5,8 +5,9 @@ using DG.Tweening;
 using UnityEngine;
 
 /// <summary>
-/// Holds at most one potion per slot in potionSlots; the inspector sets four. Potions enter only
-/// through AddPotion, and the list, the button map and the slot IsEmpty flags must change together.
+/// Holds at most one potion per slot in potionSlots; the inspector sets four. Potions enter
+/// through AddPotion, or from the run's list when the level starts, and the list, the button map
+/// and the slot IsEmpty flags must change together.
 /// </summary>
 public class PotionSystem : Singleton<PotionSystem>
 {
@@ -38,6 +39,19 @@ public class PotionSystem : Singleton<PotionSystem>
         ActionSystem.AttachPerformer<UsePotionGA>(UsePotionPerformer);
         ActionSystem.AttachPerformer<AddPotionGA>(AddPotionPerformer);
         ActionSystem.AttachPerformer<RemovePotionGA>(RemovePotionPerformer);
+    }
+
+    /// <summary>
+    /// The bar holds the run's potions (GlobalGameManager.Potions, which save and load use), so a
+    /// potion taken is saved and a loaded potion takes its slot when the level starts.
+    /// </summary>
+    private void Start()
+    {
+        potions = GlobalGameManager.Instance.Potions;
+        for (int i = 0; i < potions.Count; i++)
+        {
+            CreatePotionButton(potions[i], i);
+        }
     }
 
     private void OnDisable()
@@ -264,8 +278,8 @@ public class PotionSystem : Singleton<PotionSystem>
 
         if (isBattle)
         {
-            // Effects are applied fully before a charge is spent. If the effects stall, the charge
-            // is only spent once the coroutine resumes.
+            // Heals are applied fully before a charge is spent; other effects run as reactions
+            // right after this performer, so after the charge is spent.
             yield return StartCoroutine(ApplyBattleEffects(potion, usePotionGA.BattleTargets));
         }
         else
@@ -315,34 +329,15 @@ public class PotionSystem : Singleton<PotionSystem>
     private IEnumerator ExecuteGameActionDirectly(GameAction gameAction)
     {
         // Heals skip ActionSystem.Perform and run the DamageSystem performer directly. Other
-        // actions go through the queue with a completion callback.
+        // actions are added as reactions of the potion's action: this runs inside its performer,
+        // where ActionSystem ignores Perform, and reactions run right after the performer.
         if (gameAction is HealHealthGA healGA)
         {
             yield return StartCoroutine(ExecuteHealHealthDirectly(healGA));
         }
         else
         {
-            bool actionCompleted = false;
-
-            ActionSystem.Instance.Perform(gameAction, () => {
-                actionCompleted = true;
-            });
-
-            // Waits at most 2 seconds of scaled time. If the callback never fires, the potion flow
-            // goes on after logging an error and does not hang.
-            float timeout = 2f;
-            float timer = 0f;
-
-            while (!actionCompleted && timer < timeout)
-            {
-                timer += Time.deltaTime;
-                yield return null;
-            }
-
-            if (timer >= timeout)
-            {
-                Debug.LogError($"Таймаут при выполнении {gameAction.GetType().Name}");
-            }
+            ActionSystem.Instance.AddReaction(gameAction);
         }
     }
 

@@ -47,7 +47,7 @@ public class RewardUI : MonoBehaviour
         rewardPanel.SetActive(false);
     }
 
-    public void ShowReward(List<CardData> availableRewards, System.Action<CardData> onSelected)
+    public void ShowReward(List<CardData> availableRewards, System.Action<CardData> onSelected, int offered = 0)
     {
         // A null or empty list leaves the panel closed, so onSelected is never invoked.
         if (availableRewards == null || availableRewards.Count == 0)
@@ -80,10 +80,11 @@ public class RewardUI : MonoBehaviour
         canvasGroup.alpha = 0f;
         canvasGroup.DOFade(1f, 0.3f);
 
-        // A non-positive maxRewardCards means no limit. With max 5 and 8 available, 5 are picked;
-        // with max 0, all 8 show.
-        int cardsToShow = maxRewardCards > 0
-            ? Mathf.Min(maxRewardCards, availableRewards.Count)
+        // The event's offer size wins when set; else a non-positive maxRewardCards means no limit.
+        // With max 5 and 8 available, 5 are picked; with max 0, all 8 show.
+        int limit = offered > 0 ? offered : maxRewardCards;
+        int cardsToShow = limit > 0
+            ? Mathf.Min(limit, availableRewards.Count)
             : availableRewards.Count;
 
         List<CardData> rewardsToShow = new List<CardData>();

@@ -228,11 +228,10 @@ public class SaveSystem : Singleton<SaveSystem>
                 if (potionData != null)
                 {
                     Potion potion = new Potion(potionData);
-                    // Charges are rebuilt by calling AddCharge(1) once per saved charge on a new
-                    // Potion, so the result also depends on the charges a new Potion starts with.
-                    for (int i = 0; i < potionSave.currentCharges; i++)
+                    // A new Potion starts full, so charges are spent down to the saved count.
+                    while (potion.CurrentCharges > potionSave.currentCharges)
                     {
-                        potion.AddCharge(1);
+                        potion.Use();
                     }
                     GlobalGameManager.Instance.Potions.Add(potion);
                 }

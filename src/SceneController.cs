@@ -32,13 +32,14 @@ public class SceneController : Singleton<SceneController>
     private IEnumerator LoadIntoSlot(string slotKey, string sceneName, bool setActive)
     {
         yield return UnloadSlot(slotKey);
-        yield return SceneManager.LoadSceneAsync(sceneName, LoadSceneMode.Additive);
-        loadedScenes[slotKey] = sceneName;
-
+        AsyncOperation loading = SceneManager.LoadSceneAsync(sceneName, LoadSceneMode.Additive);
         if (setActive)
         {
-            SceneManager.SetActiveScene(SceneManager.GetSceneByName(sceneName));
+            // Active as soon as it is loaded, before its objects' Start, so what they create lands in it.
+            loading.completed += _ => SceneManager.SetActiveScene(SceneManager.GetSceneByName(sceneName));
         }
+        yield return loading;
+        loadedScenes[slotKey] = sceneName;
     }
 
     /// <summary>

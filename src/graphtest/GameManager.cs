@@ -24,7 +24,12 @@ namespace graphtest
         /// </summary>
         private void Start()
         {
+            // A run in progress decides the hero; its health and stats then fill the player and the HUD.
+            GlobalGameManager run = Singleton<GlobalGameManager>.Instance;
+            if (run != null && run.Hero != null) player.heroData = run.Hero;
             player.Initialize();
+            if (run != null && run.Hero != null) run.SyncWithPlayer(player);
+            UIManager.Instance.SetPortrait(player.heroData.Icon);
             player.GetComponent<PlayerMovement>().Initialize();
 
             if (CellHighlighter.Instance != null)

@@ -318,7 +318,7 @@ namespace graphtest
                 rewardUI.ShowReward(rewardCardGA.AvailableRewards, (selectedCard) => {
                     deck.Add(selectedCard);
                     SaveToGlobalGameManager();
-                });
+                }, rewardCardGA.CardsToShow);
             }
             yield return null;
         }

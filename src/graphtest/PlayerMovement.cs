@@ -70,9 +70,9 @@ namespace graphtest
             bool isDeckViewActive = player.deckViewUI != null && player.deckViewUI.IsDeckViewActive();
             bool isRewardActive = player.rewardUI != null && player.rewardUI.IsRewardActive();
 
-            // Open overlays take precedence over turn and input: the preview is cleared every
-            // frame while any of them is shown.
-            if ((Singleton<EventStateManager>.Instance != null && Singleton<EventStateManager>.Instance.IsEventActive) ||
+            // Open overlays and menus (the pause menu sets IsInMenus) take precedence over turn
+            // and input: the preview is cleared every frame while any of them is shown.
+            if ((Singleton<EventStateManager>.Instance != null && (Singleton<EventStateManager>.Instance.IsEventActive || Singleton<EventStateManager>.Instance.IsInMenus)) ||
             (Singleton<StoryManager>.Instance != null && Singleton<StoryManager>.Instance.IsShowingCard()) ||
             isDeckViewActive ||
             isRewardActive)

@@ -78,7 +78,7 @@ namespace UnityEngine
         internal virtual bool Intersect(Ray ray, out float distance) { distance = 0; return false; }
     }
 
-    /// <summary>A box of size around center in the object's local space, scaled and turned with its transform.</summary>
+    /// <summary>A box of size around center in the object's local space, scaled and turned with its transform; scaled to nothing it is hit by no ray.</summary>
     public class BoxCollider : Collider
     {
         public Vector3 center { get; set; }
@@ -88,6 +88,8 @@ namespace UnityEngine
         internal override bool Intersect(Ray ray, out float distance)
         {
             distance = 0;
+            Vector3 scale = transform.lossyScale;
+            if (scale.x == 0 || scale.y == 0 || scale.z == 0) return false;
             Vector3 o = transform.InverseTransformPoint(ray.origin);
             Vector3 d = transform.InverseTransformPoint(ray.origin + ray.direction) - o;
             Vector3 min = center - size / 2, max = center + size / 2;
