@@ -10,21 +10,11 @@ using Xunit;
 /// a board enemy stands in the corridor, the hero walks into it, and cards are dragged and turns
 /// ended with the host's commands.
 /// </summary>
-public class BattleJobTests : IDisposable
+public class BattleJobTests : HostSession
 {
     const string Thug = "EnemyBoard/Slot0/EnemyView(Clone)";
     const string Hunter = "EnemyBoard/Slot1/EnemyView(Clone)";
     const string Card = "CardView(Clone)";
-
-    public BattleJobTests()
-    {
-        Environment.SetEnvironmentVariable("GAME_PERSISTENT_PATH", Path.Combine(Path.GetTempPath(), "battle-job-" + Guid.NewGuid().ToString("N")));
-        EngineLoop.Reset();
-    }
-
-    public void Dispose() => EngineLoop.Reset();
-
-    static string Play(params string[] lines) => string.Concat(lines.Select(Host.Execute));
 
     /// <summary>Continues a saved run of the hero (the Detective unless named) with this health and deck, and reads the opening cards.</summary>
     static void Continue(int health, params string[] deck) => Continue("Detective", health, deck);

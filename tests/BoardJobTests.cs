@@ -12,25 +12,8 @@ using Xunit;
 /// Board jobs (JOBS.md 8-27, 29), played in the level MOTD_NewspaperOffice through the host's scenes
 /// and commands: a new game from the main menu, then clicks on the board, the HUD and the cards.
 /// </summary>
-public class BoardJobTests : IDisposable
+public class BoardJobTests : HostSession
 {
-    public BoardJobTests()
-    {
-        Environment.SetEnvironmentVariable("GAME_PERSISTENT_PATH", Path.Combine(Path.GetTempPath(), "board-job-" + Guid.NewGuid().ToString("N")));
-        EngineLoop.Reset();
-    }
-
-    public void Dispose() => EngineLoop.Reset();
-
-    static string Play(params string[] lines) => string.Concat(lines.Select(Host.Execute));
-
-    /// <summary>A new game from the main menu with the first hero (the Detective) or the second.</summary>
-    static void NewGame(string heroButton = "Hero1")
-    {
-        Host.Start();
-        Play("click NewGameButton", "click Slot01", "click SelectCharacterButton", "click " + heroButton, "click StartGameButton");
-    }
-
     /// <summary>A new game, past the opening intrigue and story cards.</summary>
     static void OnTheBoard(string heroButton = "Hero1")
     {

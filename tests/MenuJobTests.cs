@@ -10,23 +10,8 @@ using Xunit;
 /// <summary>
 /// Boot and main menu jobs (JOBS.md 1-7), played through the host's scenes and commands.
 /// </summary>
-public class MenuJobTests : IDisposable
+public class MenuJobTests : HostSession
 {
-    public MenuJobTests()
-    {
-        Environment.SetEnvironmentVariable("GAME_PERSISTENT_PATH", Path.Combine(Path.GetTempPath(), "menu-job-" + Guid.NewGuid().ToString("N")));
-        EngineLoop.Reset();
-    }
-
-    public void Dispose() => EngineLoop.Reset();
-
-    private static string Play(params string[] lines)
-    {
-        string output = "";
-        foreach (var line in lines) output += Host.Execute(line);
-        return output;
-    }
-
     /// <summary>Closes the game as a player does, then starts it again.</summary>
     private static void Restart()
     {

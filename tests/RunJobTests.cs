@@ -10,19 +10,9 @@ using Xunit;
 /// The run's jobs (JOBS.md 24, 28, 38, 39) and the designer's tools, played in the level
 /// MOTD_NewspaperOffice through the host's scenes and commands.
 /// </summary>
-public class RunJobTests : IDisposable
+public class RunJobTests : HostSession
 {
     const string Potion = "PotionButton(Clone)";
-
-    public RunJobTests()
-    {
-        Environment.SetEnvironmentVariable("GAME_PERSISTENT_PATH", Path.Combine(Path.GetTempPath(), "run-job-" + Guid.NewGuid().ToString("N")));
-        EngineLoop.Reset();
-    }
-
-    public void Dispose() => EngineLoop.Reset();
-
-    static string Play(params string[] lines) => string.Concat(lines.Select(Host.Execute));
 
     /// <summary>
     /// A new game in slot 1; the office's event leaves a healing potion, the desk gives a key, a
@@ -30,9 +20,8 @@ public class RunJobTests : IDisposable
     /// </summary>
     static void WoundedInTheOffice()
     {
-        Host.Start();
-        Play("click NewGameButton", "click Slot01", "click SelectCharacterButton", "click Hero1", "click StartGameButton",
-             "click ContinueButton", "click ContinueButton",
+        NewGame();
+        Play("click ContinueButton", "click ContinueButton",
              "click Board/Corridor", "click Board/Office", "click Choice(Clone)#1", "click Choice(Clone)#5");
     }
 
@@ -110,8 +99,7 @@ public class RunJobTests : IDisposable
     [Fact]
     public void DesignerTools_RunFromTheContextMenu()
     {
-        Host.Start();
-        Play("click NewGameButton", "click Slot01", "click SelectCharacterButton", "click Hero1", "click StartGameButton");
+        NewGame();
 
         Assert.Contains("Intrigue card continue clicked", Play("menu IntrigueCard(Clone) \"Simulate Continue Click\""));
         Assert.Contains("Story card continue clicked", Play("menu StoryCard(Clone) \"Simulate Continue Click\""));
@@ -129,8 +117,7 @@ public class RunJobTests : IDisposable
     [Fact]
     public void RoomGenerator_LaysOutTheSameRoomsForTheSameSeed_AndRoomsScanTheirLayout()
     {
-        Host.Start();
-        Play("click NewGameButton", "click Slot01", "click SelectCharacterButton", "click Hero1", "click StartGameButton");
+        NewGame();
 
         string Layout() => string.Join(";", GameObject.Find("RoomGenerator").GetComponentsInChildren<RoomPrefabComponent>()
             .Select(r => r.name + r.transform.position));
