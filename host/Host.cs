@@ -37,8 +37,12 @@ namespace GameHost
             try
             {
                 Commands.Run(line);
-                EngineLoop.Step();
-                Settle();
+                // A quitting application runs no more frames.
+                if (!EngineLoop.QuitRequested)
+                {
+                    EngineLoop.Step();
+                    Settle();
+                }
             }
             catch (Exception e)
             {
