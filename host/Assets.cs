@@ -142,7 +142,7 @@ namespace GameHost
             return obj;
         }
 
-        /// <summary>A blank art or sound asset of that name: a 1x1 sprite or texture, a silent one-second clip.</summary>
+        /// <summary>A blank art or sound asset of that name: a 1x1 sprite or texture, a silent one-second clip, a figure prefab with an empty sprite.</summary>
         static UnityEngine.Object Placeholder(string name, Type t)
         {
             string key = t.Name + "/" + name;
@@ -150,6 +150,7 @@ namespace GameHost
             if (t == typeof(Sprite)) o = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f));
             else if (t == typeof(Texture2D) || t == typeof(Texture)) o = new Texture2D(1, 1);
             else if (t == typeof(AudioClip)) o = AudioClip.Create(name, 44100, 1, 44100, false);
+            else if (t == typeof(GameObject)) o = EngineLoop.BuildPrefab(() => new GameObject(name, typeof(SpriteRenderer)));
             else throw new NotSupportedException($"No placeholder for {t.Name} '{name}'");
             o.name = name;
             return s_Placeholders[key] = o;

@@ -123,6 +123,9 @@ namespace GameHost
                     header = true;
                     Console.WriteLine("  " + text);
                 }
+                var places = scene.Where(Clickable).ToList();
+                var figures = scene.Where(g => g.transform.parent == null && g.GetComponentsInChildren<Renderer>().Any(r => !(r is LineRenderer))
+                                               && g.GetComponentInChildren<Canvas>() == null).ToList();
                 var inControl = new HashSet<GameObject>();
                 foreach (var go in scene)
                 {
@@ -138,11 +141,30 @@ namespace GameHost
                     var text = go.GetComponent<TMP_Text>();
                     if (text != null && text.enabled && !string.IsNullOrWhiteSpace(text.text))
                         Line($"{PathOf(go)}: {OneLine(text.text)}");
-                    else if (go.GetComponent<Collider>() != null && go.GetComponent<Collider>().enabled && go.GetComponents<MonoBehaviour>().Any(m => !(m is UIBehaviour)))
-                        Line($"object {PathOf(go)}");
+                    else if (Clickable(go))
+                    {
+                        var standing = figures.Where(f => !go.transform.IsChildOf(f.transform) && Under(f.transform.position, places, f) == go).Select(PathOf).ToList();
+                        Line($"object {PathOf(go)}{MaterialOf(go.GetComponent<Renderer>())}{(standing.Count > 0 ? ": " + string.Join(", ", standing) : "")}");
+                    }
+                    var line = go.GetComponent<LineRenderer>();
+                    if (line != null && line.enabled && line.positionCount > 1)
+                        Line($"line {PathOf(go)}{MaterialOf(line)}: " + string.Join(" - ", Enumerable.Range(0, line.positionCount).Select(i => line.GetPosition(i))
+                            .Select(p => Under(p, places) is GameObject place ? PathOf(place) : p.ToString())));
                 }
             }
         }
+
+        /// <summary>A world object the mouse can click: an enabled collider and a script of its own.</summary>
+        static bool Clickable(GameObject go) =>
+            go.GetComponent<Collider>() != null && go.GetComponent<Collider>().enabled && go.GetComponents<MonoBehaviour>().Any(m => !(m is UIBehaviour));
+
+        /// <summary>The widest clickable object whose collider holds the point in its ground plan, up to two units above it: the room a figure stands in or a line ends at.</summary>
+        static GameObject Under(Vector3 p, List<GameObject> places, GameObject except = null) => places
+            .Where(g => g != except && g.GetComponent<Collider>().bounds is Bounds b && p.x >= b.min.x && p.x <= b.max.x && p.z >= b.min.z && p.z <= b.max.z
+                        && p.y >= b.min.y - 0.5f && p.y <= b.max.y + 2f)
+            .OrderByDescending(g => g.GetComponent<Collider>().bounds.size.x * g.GetComponent<Collider>().bounds.size.z).FirstOrDefault();
+
+        static string MaterialOf(Renderer r) => r?.sharedMaterial != null ? $" ({r.sharedMaterial.name.Replace(" (Instance)", "")})" : "";
 
         static string OneLine(string s) => s.Replace("\r", "").Replace("\n", " | ");
 

@@ -82,6 +82,17 @@ public class BattleJobTests : HostSession
     }
 
     [Fact]
+    public void FullRoom_TakesNoFifthEnemy_SoItsBattleOpensWithFour()
+    {
+        Continue(30, Enumerable.Repeat("Card_Strike", 5).ToArray());
+        string battle = MeetInCorridor(Enumerable.Repeat("Enemy_Thug", 5).ToArray());
+
+        Assert.Equal(4, graphtest.EnemyManager.Instance.AllEnemies.Count);
+        Assert.Contains("EnemyBoard/Slot3/EnemyView(Clone)/Name: Thug", battle);
+        Assert.Contains("BattleUI/Mana/Value: 3", battle);
+    }
+
+    [Fact]
     public void DrawTheHand_RefillsTheDrawPileFromTheDiscardPileFirst()
     {
         Continue(30, Enumerable.Repeat("Card_Strike", 7).ToArray());
@@ -144,6 +155,9 @@ public class BattleJobTests : HostSession
         Assert.Contains("Hero/Health: 24/24", played);
         Assert.Contains("Hero/Statuses/StatusEffect(Clone)/Stacks: 5", played);
         Assert.Contains("Hero/Statuses/StatusEffect(Clone)/Stacks: 3", played);
+        string hovered = Play("hover Hero/Statuses/StatusEffect(Clone)", "show");
+        Assert.Contains("TooltipCanvas/Tooltip/Text: ", hovered);
+        Assert.DoesNotContain("[Error]", hovered);
         Assert.Contains("BattleUI/Mana/Value: 0", played);
         Assert.Contains("DiscardPileButton Discard pile | Count: 4", played);
         Assert.Equal(1, CardSystem.Instance.GetBurnedPileCount());

@@ -238,7 +238,7 @@ namespace GameHost
 
         /// <summary>
         /// A hero or enemy battle view: figure, health, and a row of status icons with one icon and
-        /// tooltip entry per status type, as the inspector list holds them.
+        /// tooltip entry per status type, as the inspector list holds them, on a world-space canvas.
         /// </summary>
         static T Combatant<T>(string name, StatusEffectUI statusEffectUIPrefab) where T : CombatantView
         {
@@ -246,6 +246,7 @@ namespace GameHost
             var view = go.AddComponent<T>();
             var sprite = Child("Sprite", go.transform).AddComponent<SpriteRenderer>();
             var statuses = Child("Statuses", go.transform);
+            statuses.AddComponent<Canvas>().renderMode = RenderMode.WorldSpace;
             statuses.transform.localPosition = new Vector3(0f, -2.8f, 0f);
             var health = UI.Text("Health", go.transform);
             health.transform.localPosition = new Vector3(0f, -2.4f, 0f);

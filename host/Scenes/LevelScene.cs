@@ -166,6 +166,7 @@ namespace GameHost
             var line = new GameObject("PathLine");
             line.transform.SetParent(go.transform, false);
             var pathRenderer = line.AddComponent<LineRenderer>();
+            pathRenderer.material = Mat("PathPreview", new Color(0f, 1f, 1f));
 
             var player = go.AddComponent<graphtest.Player>();
             player.currentCell = start;

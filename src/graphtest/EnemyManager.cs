@@ -125,7 +125,7 @@ namespace graphtest
         /// </summary>
         public void SpawnEnemyAtCell(Cell cell)
         {
-            if (enemyPrefab == null || enemyDatas.Length == 0) return;
+            if (enemyPrefab == null || enemyDatas.Length == 0 || !cell.CanAddEnemy()) return;
 
             GameObject enemyObj = Instantiate(enemyPrefab);
             Enemy enemy = enemyObj.GetComponent<Enemy>();
@@ -147,7 +147,7 @@ namespace graphtest
         /// </summary>
         public void SpawnEnemyAtCell(global::EnemyData spawnEnemy, Cell cell)
         {
-            if (enemyPrefab == null || enemyDatas.Length == 0) return;
+            if (enemyPrefab == null || enemyDatas.Length == 0 || !cell.CanAddEnemy()) return;
 
             GameObject enemyObj = Instantiate(enemyPrefab);
             Enemy enemy = enemyObj.GetComponent<Enemy>();

@@ -130,7 +130,7 @@ namespace UnityEngine
             finally { SceneManager.BuildingScene = outer; }
         }
 
-        /// <summary>Destroys every object and scene, clears input, rereads PlayerPrefs, and resets time, screen and the random seed.</summary>
+        /// <summary>Destroys every object and scene, clears input, rereads PlayerPrefs, and resets time, screen and the random seed (GAME_RANDOM_SEED, else the clock).</summary>
         public static void Reset()
         {
             Coroutines.Clear();
@@ -139,7 +139,7 @@ namespace UnityEngine
             SceneManager.ResetScenes();
             Time.Reset();
             Input.Reset();
-            Random.InitState(0);
+            Random.InitState(Random.LaunchSeed());
             Screen.Reset();
             QualitySettings.vSyncCount = 1;
             QuitRequested = false;

@@ -1,13 +1,17 @@
-// Stand-in for UnityEngine.Random (Unity engine): a seeded generator, so a run repeats after EngineLoop.Reset.
+// Stand-in for UnityEngine.Random (Unity engine): a generator seeded anew at each launch, from GAME_RANDOM_SEED when set, so a run can be replayed.
 using System;
 
 namespace UnityEngine
 {
     public static class Random
     {
-        static System.Random s_Rng = new System.Random(0);
+        static System.Random s_Rng = new System.Random(LaunchSeed());
 
         public static void InitState(int seed) => s_Rng = new System.Random(seed);
+
+        /// <summary>GAME_RANDOM_SEED when it holds a number, else the clock.</summary>
+        internal static int LaunchSeed()
+            => int.TryParse(Environment.GetEnvironmentVariable("GAME_RANDOM_SEED"), out int seed) ? seed : Environment.TickCount;
 
         /// <summary>min inclusive, max exclusive; min when the range is empty.</summary>
         public static int Range(int minInclusive, int maxExclusive)

@@ -26,6 +26,8 @@ namespace UnityEngine
             set { m_Material = value; m_OwnsMaterial = false; }
         }
 
+        public Material sharedMaterial => m_Material;
+
         /// <summary>World box of a unit mesh under the transform.</summary>
         public virtual Bounds bounds => Bounds.OfLocalBox(transform, Vector3.zero, Vector3.one);
     }
@@ -53,6 +55,7 @@ namespace UnityEngine
         }
 
         public void SetPosition(int index, Vector3 position) => m_Positions[index] = position;
+        public Vector3 GetPosition(int index) => m_Positions[index];
         public float widthMultiplier { get; set; } = 1f;
     }
 
