@@ -124,8 +124,11 @@ namespace GameHost
                     Console.WriteLine("  " + text);
                 }
                 var places = scene.Where(Clickable).ToList();
-                var figures = scene.Where(g => g.transform.parent == null && g.GetComponentsInChildren<Renderer>().Any(r => !(r is LineRenderer))
-                                               && g.GetComponentInChildren<Canvas>() == null).ToList();
+                var standing = scene.Where(g => g.transform.parent == null && g.GetComponentsInChildren<Renderer>().Any(r => !(r is LineRenderer))
+                                                && g.GetComponentInChildren<Canvas>() == null)
+                    .Select(f => (figure: f, place: Under(f.transform.position, places, f)))
+                    .Where(s => s.place != null && !s.place.transform.IsChildOf(s.figure.transform))
+                    .ToLookup(s => s.place, s => PathOf(s.figure));
                 var inControl = new HashSet<GameObject>();
                 foreach (var go in scene)
                 {
@@ -143,8 +146,7 @@ namespace GameHost
                         Line($"{PathOf(go)}: {OneLine(text.text)}");
                     else if (Clickable(go))
                     {
-                        var standing = figures.Where(f => !go.transform.IsChildOf(f.transform) && Under(f.transform.position, places, f) == go).Select(PathOf).ToList();
-                        Line($"object {PathOf(go)}{MaterialOf(go.GetComponent<Renderer>())}{(standing.Count > 0 ? ": " + string.Join(", ", standing) : "")}");
+                        Line($"object {PathOf(go)}{MaterialOf(go.GetComponent<Renderer>())}{(standing.Contains(go) ? ": " + string.Join(", ", standing[go]) : "")}");
                     }
                     var line = go.GetComponent<LineRenderer>();
                     if (line != null && line.enabled && line.positionCount > 1)
@@ -160,9 +162,9 @@ namespace GameHost
 
         /// <summary>The widest clickable object whose collider holds the point in its ground plan, up to two units above it: the room a figure stands in or a line ends at.</summary>
         static GameObject Under(Vector3 p, List<GameObject> places, GameObject except = null) => places
-            .Where(g => g != except && g.GetComponent<Collider>().bounds is Bounds b && p.x >= b.min.x && p.x <= b.max.x && p.z >= b.min.z && p.z <= b.max.z
-                        && p.y >= b.min.y - 0.5f && p.y <= b.max.y + 2f)
-            .OrderByDescending(g => g.GetComponent<Collider>().bounds.size.x * g.GetComponent<Collider>().bounds.size.z).FirstOrDefault();
+            .Where(g => g != except).Select(g => (place: g, b: g.GetComponent<Collider>().bounds))
+            .Where(x => p.x >= x.b.min.x && p.x <= x.b.max.x && p.z >= x.b.min.z && p.z <= x.b.max.z && p.y >= x.b.min.y - 0.5f && p.y <= x.b.max.y + 2f)
+            .OrderByDescending(x => x.b.size.x * x.b.size.z).Select(x => x.place).FirstOrDefault();
 
         static string MaterialOf(Renderer r) => r?.sharedMaterial != null ? $" ({r.sharedMaterial.name.Replace(" (Instance)", "")})" : "";
 
