@@ -137,7 +137,7 @@ public class AnimatedText : MonoBehaviour
     private void PlayScaleAnimation(float fromScale, float toScale)
     {
         // Killing the running tween stops overlapping pulses from compounding the scale; the
-        // return tween in OnComplete is not tracked and can still run.
+        // return tween in OnComplete is tracked too.
         currentScaleTween?.Kill();
         
         // Resets to the base scale so a pulse interrupted midway never leaves the text enlarged.
@@ -149,7 +149,7 @@ public class AnimatedText : MonoBehaviour
             .SetEase(scaleEase)
             .OnComplete(() =>
             {
-                textComponent.transform.DOScale(fromScale, scaleDuration * 0.5f).SetEase(scaleEase);
+                currentScaleTween = textComponent.transform.DOScale(fromScale, scaleDuration * 0.5f).SetEase(scaleEase);
             });
     }
     
@@ -163,7 +163,7 @@ public class AnimatedText : MonoBehaviour
         
         currentColorTween = textComponent.DOColor(targetColor, colorDuration * 0.5f)
             .OnComplete(() => {
-                textComponent.DOColor(originalColor, colorDuration * 0.5f);
+                currentColorTween = textComponent.DOColor(originalColor, colorDuration * 0.5f);
             });
     }
     
@@ -194,9 +194,9 @@ public class AnimatedText : MonoBehaviour
     public void SetTextWithAnimation(string newText)
     {
         textComponent.text = newText;
-        // Handled immediately here; Update then sees the text differs from the last value and runs
-        // the handler a second time on the next frame.
+        // Handled immediately here and recorded, so Update does not handle it a second time.
         HandleTextChange(newText);
+        lastTextValue = newText;
     }
     
     public void SetNumericValueWithAnimation(int newValue)

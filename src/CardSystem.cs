@@ -422,14 +422,15 @@ public class CardSystem : Singleton<CardSystem>
         // 1. Останавливаем все анимации DOTween
         DOTween.KillAll(false);
         
-        // Copied before ClearHandImmediate empties hand and discard, so these cards end up as the
-        // only ones in discard.
+        // Copied before ClearHandImmediate empties hand and discard, so both end up in discard.
         var handCards = new List<Card>(hand);
+        var discardCards = new List<Card>(discardPile);
         
         // 2. Очищаем представление руки
         ClearHandImmediate();
         
         // 3. Перемещаем карты из руки в сброс, а не удаляем
+        discardPile.AddRange(discardCards);
         discardPile.AddRange(handCards);
         hand.Clear();
         OnDiscardPileChanged?.Invoke();

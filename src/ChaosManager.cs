@@ -93,8 +93,12 @@ public class ChaosManager : Singleton<ChaosManager>
     
     public void ResetChaos()
     {
-        // Does not stop a running animation, which can still push the value back toward the old
-        // target.
+        // A running animation is stopped, so it cannot push the value back toward the old target.
+        if (currentAnimation != null)
+        {
+            StopCoroutine(currentAnimation);
+            currentAnimation = null;
+        }
         currentChaos = 0;
         targetChaos = 0;
         UpdateUI();

@@ -97,8 +97,7 @@ public class ChoiceButtonSetup : MonoBehaviour
             }
             if (!hasEnoughActionPoints)
             {
-                // player may be null here, which would throw inside this message.
-                Debug.Log($"Для этого выбора требуется {cardChoice.RequiredMovementPoints} очков действий. У вас: {player.currentMovementPoints}");
+                Debug.Log($"Для этого выбора требуется {cardChoice.RequiredMovementPoints} очков действий. У вас: {player?.currentMovementPoints}");
             }
         }
         else if (costBadge != null)
@@ -387,7 +386,7 @@ public class ChoiceButtonSetup : MonoBehaviour
             yield return new WaitForSeconds(0.1f);
         }
         
-        if (Time.time - startTime >= timeout)
+        if (!rollCompleted)
         {
             // After a timeout neither the success nor the failure actions run.
             Debug.LogError("Dice roll timeout in skill check!");

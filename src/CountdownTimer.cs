@@ -74,11 +74,11 @@ public class CountdownTimer : MonoBehaviour
         // Tweens an int, so each setter call gets a whole number; the ease makes the numbers
         // change slowly at both ends and fast in the middle.
         _countdownSequence.Append(DOTween.To(() => _currentStartNumber, x => {
+            string shown = _text.text;
             _text.text = Mathf.FloorToInt(x).ToString();
             
-            // For an int x this comparison is always true, so a punch starts on every setter call,
-            // which can be every frame.
-            if (Mathf.FloorToInt(x) != Mathf.FloorToInt(x - 1))
+            // A punch starts only when the shown number changes, not on every setter call.
+            if (_text.text != shown)
             {
                 _text.transform.DOPunchScale(Vector3.one * _punchScale, _punchDuration, _vibrato)
                     .SetEase(Ease.OutQuad);

@@ -149,8 +149,9 @@ public class DeckViewUI : MonoBehaviour
     
     public void HideDeckView()
     {
-        // The hideCoroutine check stops a second close from starting while one is fading.
-        if (isAnimating || hideCoroutine != null) return;
+        // The hideCoroutine check stops a second close from starting while one is fading, and a
+        // closed panel has nothing to close.
+        if (isAnimating || hideCoroutine != null || !deckViewPanel.activeSelf) return;
         
         hideCoroutine = StartCoroutine(HideDeckViewRoutine());
     }
@@ -245,13 +246,15 @@ public class DeckViewUI : MonoBehaviour
     
     private void OnDisable()
     {
-        // If disabled mid-close, the OnComplete never runs, leaving the panel open and isAnimating
-        // set.
+        // If disabled mid-open or mid-close, the routines that end the animation never run, so the
+        // panel is left open and ready to be closed again.
         if (hideCoroutine != null)
         {
             StopCoroutine(hideCoroutine);
             hideCoroutine = null;
         }
+        isAnimating = false;
+        closeButton.interactable = true;
         
         foreach (var sequence in activeAnimations)
         {

@@ -286,6 +286,7 @@ public class DiceManager : Singleton<DiceManager>
             vignette.alpha = 0f;
             
             Sequence vignetteSequence = DOTween.Sequence();
+            vignetteSequence.SetTarget(vignette);
             vignetteSequence.Append(vignette.DOFade(0.7f, 0.5f));
             vignetteSequence.AppendInterval(1f); 
             vignetteSequence.Append(vignette.DOFade(0f, 0.5f));

@@ -126,13 +126,14 @@ public class ExtendedEventCardSystem : Singleton<ExtendedEventCardSystem>
     /// <summary>
     /// Adds the signed change to current health. A non-lethal change that would reach zero or less
     /// leaves the hero at 1 and shows the death resistance popup, e.g. health 3 with change -5
-    /// gives 1.
+    /// gives 1. Healing stops at the hero's max health.
     /// </summary>
     private IEnumerator ChangeHeroHealthPerformer(ChangeHeroHealthGA changeHealthGA)
     {
         graphtest.Player player = graphtest.GameManager.Instance.player;
         int healthChange = player.Health;
         healthChange += changeHealthGA.HealthChange;
+        healthChange = Mathf.Min(healthChange, player.MaxHealth);
         bool deathResistencePopup = false;
         // Lethal changes are not clamped, so health can drop below zero and open the defeat
         // screen.
@@ -398,9 +399,9 @@ public class ExtendedEventCardSystem : Singleton<ExtendedEventCardSystem>
             int attempts = 0;
             graphtest.Cell selectedCell = null;
             
-            // The loop runs only while attempts is below the shrinking count, so it can end before
-            // every remaining cell has been tried.
-            while (attempts < cellsToUse.Count)
+            // Each refused cell leaves the list, so the loop ends once every remaining cell has been
+            // tried.
+            while (cellsToUse.Count > 0)
             {
                 int randomIndex = Random.Range(0, cellsToUse.Count);
                 selectedCell = cellsToUse[randomIndex];

@@ -72,9 +72,9 @@ public class FlyingCard : MonoBehaviour
     
         flightSequence.Append(DOTween.To(t => {
             float x = Mathf.Lerp(startPosition.x, endPosition.x, t);
-            // Height follows a sine over t, peaking at arcHeight at t = 0.5 and back at start
-            // height at t = 1; the end position's y is ignored.
-            float y = startPosition.y + Mathf.Sin(t * Mathf.PI) * arcHeight;
+            // Height goes from the start to the end height, with a sine over t adding up to
+            // arcHeight at t = 0.5.
+            float y = Mathf.Lerp(startPosition.y, endPosition.y, t) + Mathf.Sin(t * Mathf.PI) * arcHeight;
             float z = Mathf.Lerp(startPosition.z, endPosition.z, t);
             transform.position = new Vector3(x, y, z);
         

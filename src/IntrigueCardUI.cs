@@ -20,9 +20,10 @@ public class IntrigueCardUI : MonoBehaviour, IPointerEnterHandler, IPointerExitH
         originalPosition = transform.localPosition;
         originalScale = transform.localScale;
 
-        // Shifted 100 units left and up from its layout spot. Hover moves are relative to the
-        // saved original, not this shifted spot.
+        // Shifted 100 units left and up from its layout spot. Hover moves are relative to this
+        // shifted spot.
         transform.localPosition = originalPosition + new Vector3(-1f * 100f, 1f * 100f, 0f);
+        originalPosition = transform.localPosition;
     }
 
     public void Initialize(IntrigueCardData intrigueCard)

@@ -205,7 +205,7 @@ public class MusicManager : Singleton<MusicManager>
     private IEnumerator TransitionToCombatParallel()
     {
         // –ë—ã—Å—Ç—Ä—ã–π —Ñ–µ–π–¥ –æ—Å–Ω–æ–≤–Ω–æ–π –º—É–∑—ã–∫–∏
-        yield return StartCoroutine(FadeAudioSource(mainMusicSource, fadeOutTime, 0f));
+        yield return FadeAudioSource(mainMusicSource, fadeOutTime, 0f);
 
         // –ó–∞–ø—É—Å–∫–∞–µ–º –±–æ–µ–≤—É—é –º—É–∑—ã–∫—É
         AudioClip nextTrack = GetNextTrack(MusicState.Combat);
@@ -213,7 +213,7 @@ public class MusicManager : Singleton<MusicManager>
         {
             mainMusicSource.clip = nextTrack;
             mainMusicSource.Play();
-            yield return StartCoroutine(FadeAudioSource(mainMusicSource, fadeInTime, _baseVolume));
+            yield return FadeAudioSource(mainMusicSource, fadeInTime, _baseVolume);
         }
     }
 
@@ -250,7 +250,7 @@ public class MusicManager : Singleton<MusicManager>
     private IEnumerator PlayJingleTransitionRoutine(AudioClip jingle, MusicState targetState)
     {
         // –ë—ã—Å—Ç—Ä—ã–π —Ñ–µ–π–¥ –æ—Å–Ω–æ–≤–Ω–æ–π –º—É–∑—ã–∫–∏
-        yield return StartCoroutine(FadeAudioSource(mainMusicSource, fadeOutTime, 0f));
+        yield return FadeAudioSource(mainMusicSource, fadeOutTime, 0f);
 
         // –ó–∞–ø—É—Å–∫–∞–µ–º –¥–∂–∏–Ω–≥–ª
         jingleSource.clip = jingle;
@@ -267,16 +267,16 @@ public class MusicManager : Singleton<MusicManager>
         {
             mainMusicSource.clip = nextTrack;
             mainMusicSource.Play();
-            yield return StartCoroutine(FadeAudioSource(mainMusicSource, fadeInTime, _baseVolume));
+            yield return FadeAudioSource(mainMusicSource, fadeInTime, _baseVolume);
         }
     }
 
     private IEnumerator PlayJingleRoutine(AudioClip jingle)
     {
         // –í—Ä–µ–º–µ–Ω–Ω–æ –ø—Ä–∏–≥–ª—É—à–∞–µ–º –æ—Å–Ω–æ–≤–Ω—É—é –º—É–∑—ã–∫—É
-        float originalVolume = mainMusicSource.volume;
-        // The main music ducks to 30% over 0.3 s and then fades back to the volume captured above,
-        // e.g. 0.8 to 0.24 and back to 0.8.
+        float originalVolume = _baseVolume;
+        // The main music ducks to 30% of the base volume over 0.3 s and then fades back to it,
+        // e.g. 0.8 to 0.24 and back to 0.8, even when an earlier jingle still holds it ducked.
         yield return StartCoroutine(FadeAudioSource(mainMusicSource, 0.3f, originalVolume * 0.3f));
 
         // –ó–∞–ø—É—Å–∫–∞–µ–º –¥–∂–∏–Ω–≥–ª
@@ -293,7 +293,7 @@ public class MusicManager : Singleton<MusicManager>
     private IEnumerator FadeToNewState()
     {
         // –ë—ã—Å—Ç—Ä—ã–π —Ñ–µ–π–¥ –æ—Å–Ω–æ–≤–Ω–æ–π –º—É–∑—ã–∫–∏
-        yield return StartCoroutine(FadeAudioSource(mainMusicSource, fadeOutTime, 0f));
+        yield return FadeAudioSource(mainMusicSource, fadeOutTime, 0f);
 
         // –ï—Å–ª–∏ –Ω–æ–≤–æ–µ —Å–æ—Å—Ç–æ—è–Ω–∏–µ - –Ω–µ —Ç–∏—à–∏–Ω–∞, –∑–∞–ø—É—Å–∫–∞–µ–º –º—É–∑—ã–∫—É
         if (_currentState != MusicState.NoMusic)
@@ -307,13 +307,13 @@ public class MusicManager : Singleton<MusicManager>
 
             // The fade-in runs even when no track was found, so the volume still returns to
             // _baseVolume.
-            yield return StartCoroutine(FadeAudioSource(mainMusicSource, fadeInTime, _baseVolume));
+            yield return FadeAudioSource(mainMusicSource, fadeInTime, _baseVolume);
         }
     }
 
     private IEnumerator FadeToSilence()
     {
-        yield return StartCoroutine(FadeAudioSource(mainMusicSource, fadeOutTime, 0f));
+        yield return FadeAudioSource(mainMusicSource, fadeOutTime, 0f);
         // Clearing the clip as well keeps Update from starting a new track, since it requires a
         // clip.
         mainMusicSource.Stop();

@@ -187,7 +187,8 @@ public class SaveSystem : Singleton<SaveSystem>
         }
         
         // The current slot switches only after the JSON parses. Failures before this point leave
-        // the current slot as it was.
+        // the current slot as it was, and a failed hero lookup switches it back.
+        int previousSlot = CurrentSaveSlot;
         SetCurrentSlot(slot);
         
         if (GlobalGameManager.Instance != null)
@@ -205,9 +206,9 @@ public class SaveSystem : Singleton<SaveSystem>
             }
             else
             {
-                // Returns false after SetCurrentSlot has already run. The current slot stays on
-                // the slot that failed to load.
                 Debug.LogError($"Failed to load hero data for ID: {saveData.heroId}");
+                SetCurrentSlot(previousSlot);
+                GlobalGameManager.Instance.SaveSlot = previousSlot;
                 return false;
             }
             

@@ -25,9 +25,10 @@ public class StoryCardUI : MonoBehaviour, IPointerEnterHandler, IPointerExitHand
         originalPosition = transform.localPosition;
         originalScale = transform.localScale;
 
-        // Offset 100 left and up like IntrigueCardUI. The hover tweens return to the saved
-        // original spot.
+        // Offset 100 left and up like IntrigueCardUI. The hover tweens return to this shifted
+        // spot.
         transform.localPosition = originalPosition + new Vector3(-1f * 100f, 1f * 100f, 0f);
+        originalPosition = transform.localPosition;
     }
 
     public void Initialize(StoryCardData storyCard)

@@ -36,11 +36,12 @@ public class StoryCardView : MonoBehaviour
     private Vector3 targetPosition;
     private Vector3 targetScale;
     /// <summary>
-    /// Hover is ignored while the card is in the center, so the hover tweens never fight the center
-    /// animation.
+    /// Hover is ignored while the card is in the center or flying to its spot, so the hover tweens
+    /// never fight the center animation.
     /// </summary>
     private bool isHovered = false;
     private bool isInCenter = false;
+    private bool isFlying = false;
     
     private StoryCardData currentCardData;
     
@@ -178,6 +179,7 @@ public class StoryCardView : MonoBehaviour
         
     private void AnimateToTargetPosition()
     {
+        isFlying = true;
         Sequence sequence = DOTween.Sequence();
         
         // Move and scale are joined, so both run over the same 0.8 seconds.
@@ -185,10 +187,10 @@ public class StoryCardView : MonoBehaviour
         sequence.Join(transform.DOScale(targetScale, 0.8f).SetEase(Ease.OutBack));
         
         sequence.OnComplete(() => {
-            // The resting pose is saved only after landing, and hover offsets from it; until then
-            // hover works from the zero vector.
+            // The resting pose is saved only after landing, and hover offsets from it.
             originalPosition = transform.localPosition;
             originalScale = transform.localScale;
+            isFlying = false;
             
             // OnContinue runs once per click, after the card has landed, not when the button is
             // pressed.
@@ -227,7 +229,7 @@ public class StoryCardView : MonoBehaviour
         
     private void OnMouseEnter()
     {
-        if (isHovered || isInCenter) return;
+        if (isHovered || isInCenter || isFlying) return;
         // Hover is blocked during events and menus, but exit still runs so a raised card can
         // always go back down.
         if (!CanInteract()) return;

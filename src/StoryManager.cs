@@ -571,10 +571,11 @@ public class StoryManager : Singleton<StoryManager>
 
         EventCardData card = contactDeck[0];
 
-        // A null card stays at the top of the deck, so every later draw fails in the same way.
+        // A null card is taken off the deck, so the next draw can go on.
         if (card == null)
         {
             Debug.LogError("Карта контакта NULL!");
+            contactDeck.RemoveAt(0);
             return;
         }
 

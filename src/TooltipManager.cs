@@ -113,6 +113,13 @@ public class TooltipManager : MonoBehaviour
             return;
         }
         
+        // A pending pass of the RectTransform overload would move the tooltip back to its target.
+        if (updateCoroutine != null)
+        {
+            StopCoroutine(updateCoroutine);
+            updateCoroutine = null;
+        }
+        
         tooltipText.text = text;
         tooltipPanel.gameObject.SetActive(true);
 

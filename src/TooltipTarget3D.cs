@@ -20,12 +20,12 @@ public class TooltipTarget3D : TooltipTarget
 
     protected override void ShowTooltip()
     {
-        if (!string.IsNullOrEmpty(tooltipText))
+        // The localized string is shown when one is set, else the plain text.
+        string text = localizedTooltipText.IsEmpty ? tooltipText : localizedTooltipText.GetLocalizedString();
+        if (!string.IsNullOrEmpty(text))
         {
             Rect screenBounds = GetScreenBounds();
-            // tooltipText must be non-empty for anything to show, while the displayed text is read
-            // from localizedTooltipText.
-            TooltipManager.Instance.ShowTooltip(localizedTooltipText.GetLocalizedString(), screenBounds, preferredPosition, margin);
+            TooltipManager.Instance.ShowTooltip(text, screenBounds, preferredPosition, margin);
         }
     }
 

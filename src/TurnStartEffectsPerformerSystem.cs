@@ -7,7 +7,6 @@ using UnityEngine;
 /// </summary>
 public class TurnStartEffectsPerformerSystem : Singleton<TurnStartEffectsPerformerSystem>
 {
-    [SerializeField]
     //Coroutine for  TurnStateEffects section of the round
 
     //enemy 

@@ -108,9 +108,9 @@ public class UnityEventsManager : Singleton<UnityEventsManager>
 
                 yield return coroutine;
 
-                // If another run has replaced this ID in the meantime, this removes the newer
-                // run's entry.
-                activeCoroutines.Remove(eventID);
+                // If another run has replaced this ID in the meantime, its entry stays.
+                if (activeCoroutines.TryGetValue(eventID, out var active) && active == coroutine)
+                    activeCoroutines.Remove(eventID);
             }
             else
             {

@@ -264,6 +264,7 @@ public class BattleJobTests : HostSession
         Assert.Contains("HUD/DefeatScreen/Text: ", lost);
         Assert.Contains("Hero/Health: 0/30", lost);
         Assert.DoesNotContain(Card, lost);
+        Assert.Equal(5, CardSystem.Instance.GetDiscardPileCount());      // the discarded hand is kept
         Assert.Equal("DefeatJingle", ((AudioSource)Inspector.Get(MusicManager.Instance, "jingleSource")).lastPlayedClip.name);
 
         // The level opens again from the saved run, with the saved health.

@@ -171,6 +171,14 @@ public class BoardJobTests : HostSession
     }
 
     [Fact]
+    public void HeroOutcomes_HealingStopsAtMaxHealth()
+    {
+        OnTheBoard();
+        Assert.Contains("Title: A late visitor", Play("key SkipTurn", "show"));   // the contact drawn at the end of the turn
+        Assert.Contains("HUD/Stats/Health: 30\n", Play("click Choice(Clone)#1", "show"));   // listen: heal 2 at 30 of 30
+    }
+
+    [Fact]
     public void KeysAndClues_AddedAndRemoved_WithFloatingNumbers()
     {
         OnTheBoard();

@@ -307,11 +307,12 @@ namespace graphtest
 					// Auto-created events are one-time, so the cell becomes Empty after they run.
 					customEvent.SetOneTime(true);
 					onPlayerEnter.AddListener(customEvent.TriggerEvent);
+					cellEvent = customEvent;
 				}
 				else
 				{
-					// An existing CellEvent gains another listener on every call, so calling
-					// SetupCellEvents again invokes it again on the next entry.
+					// Removed first, so calling SetupCellEvents again still invokes it once per entry.
+					onPlayerEnter.RemoveListener(existingEvent.TriggerEvent);
 					onPlayerEnter.AddListener(existingEvent.TriggerEvent);
 				}
 			}
@@ -837,13 +838,13 @@ namespace graphtest
 
 			// Линия 1: от конечной точки к левой задней точке
 			Vector3 point1 = end;
-			// The head points back along the line, so its tip sits at end.
-			Vector3 point2 = end + direction * arrowHeadSize + right * arrowHeadSize * 0.5f;
+			// The base lies back along the line, so the tip sits at end and points along it.
+			Vector3 point2 = end - direction * arrowHeadSize + right * arrowHeadSize * 0.5f;
 			Gizmos.DrawLine(point1, point2);
 
 			// Линия 2: от конечной точки к правой задней точке
 			Vector3 point3 = end;
-			Vector3 point4 = end + direction * arrowHeadSize - right * arrowHeadSize * 0.5f;
+			Vector3 point4 = end - direction * arrowHeadSize - right * arrowHeadSize * 0.5f;
 			Gizmos.DrawLine(point3, point4);
 
 			// Линия 3: соединяем две задние точки (образуется треугольник)

@@ -81,9 +81,9 @@ namespace graphtest
 			Renderer cellRenderer = cell.GetComponent<Renderer>();
 			if (cellRenderer != null)
 			{
-				// Accessing material creates a per-renderer copy; the copy is kept for restoring
-				// when GraphManager is absent.
-				originalMaterial = cellRenderer.material;
+				// The shared material is read, so no per-renderer copy is made; it is kept for
+				// restoring when GraphManager is absent.
+				originalMaterial = cellRenderer.sharedMaterial;
 
 				HighlightState state = GetCellHighlightState(cell);
 

@@ -225,22 +225,6 @@ namespace graphtest
             // Create animation sequence
             currentAppearanceSequence = DOTween.Sequence();
 
-            // Animate light intensity
-            if (light != null)
-            {
-                // The light fades in over the longest of the three durations, whatever the type.
-                // With the defaults that is max(0.3 + 0.2, 0.4, 0.5) = 0.5 s.
-                float maxDuration = Mathf.Max(
-                    data.appearanceSettings.fallDuration + data.appearanceSettings.bounceDuration,
-                    data.appearanceSettings.scaleDuration,
-                    data.appearanceSettings.slideDuration
-                );
-                // Join at the start runs the light fade in parallel with the first movement tween
-                // appended after it.
-                currentAppearanceSequence.Join(light.DOIntensity(originalIntensity, maxDuration)
-                    .SetEase(Ease.InOutQuad));
-            }
-
             // Animate based on appearance type
             switch (data.appearanceSettings.appearanceType)
             {
@@ -280,6 +264,21 @@ namespace graphtest
                             .SetEase(Ease.OutCubic)
                     );
                     break;
+            }
+
+            // Animate light intensity
+            if (light != null)
+            {
+                // The light fades in over the longest of the three durations, whatever the type.
+                // With the defaults that is max(0.3 + 0.2, 0.4, 0.5) = 0.5 s.
+                float maxDuration = Mathf.Max(
+                    data.appearanceSettings.fallDuration + data.appearanceSettings.bounceDuration,
+                    data.appearanceSettings.scaleDuration,
+                    data.appearanceSettings.slideDuration
+                );
+                // Inserted at the start once the movement is in, so the fade runs alongside it.
+                currentAppearanceSequence.Insert(0f, light.DOIntensity(originalIntensity, maxDuration)
+                    .SetEase(Ease.InOutQuad));
             }
 
             // Play end particle if enabled
@@ -337,13 +336,6 @@ namespace graphtest
             // Create death animation sequence
             currentDeathSequence = DOTween.Sequence();
 
-            // Animate light intensity fade
-            if (light != null)
-            {
-                currentDeathSequence.Join(light.DOIntensity(0f, data.deathSettings.deathDuration * 0.8f)
-                    .SetEase(Ease.OutQuad));
-            }
-
             // Animate based on death type
             switch (data.deathSettings.deathType)
             {
@@ -391,6 +383,13 @@ namespace graphtest
                             .SetEase(Ease.InCubic)
                     );
                     break;
+            }
+
+            // Animate light intensity fade
+            if (light != null)
+            {
+                currentDeathSequence.Insert(0f, light.DOIntensity(0f, data.deathSettings.deathDuration * 0.8f)
+                    .SetEase(Ease.OutQuad));
             }
 
             // Play end particle and cleanup

@@ -80,8 +80,8 @@ namespace graphtest
                 transform.position = currentCell.transform.position;
 
         
-            // A global hero means a run is in progress: stats and deck come from the saved state
-            // instead of heroData. Health and MaxHealth are read from neither source here.
+            // A global hero means a run is in progress: health, stats and deck come from the saved
+            // state instead of heroData.
             if (Singleton<GlobalGameManager>.Instance != null && 
                 Singleton<GlobalGameManager>.Instance.Hero != null)
             {
@@ -112,6 +112,8 @@ namespace graphtest
         {
             if (Singleton<GlobalGameManager>.Instance == null) return;
 
+            Health = Singleton<GlobalGameManager>.Instance.Health;
+            MaxHealth = Singleton<GlobalGameManager>.Instance.MaxHealth;
             Strenght = Singleton<GlobalGameManager>.Instance.Strength;
             Agility = Singleton<GlobalGameManager>.Instance.Agility;
             Intelligence = Singleton<GlobalGameManager>.Instance.Intelligence;
@@ -244,8 +246,8 @@ namespace graphtest
         private IEnumerator HealPlayerPerformer(HealPlayerGA healPlayerGA)
         {
             // The route through UpdateHealth gives healing the same global write, UI refresh and
-            // defeat check as damage.
-            UpdateHealth(Health + healPlayerGA.Amount);
+            // defeat check as damage. Healing stops at MaxHealth.
+            UpdateHealth(Mathf.Min(Health + healPlayerGA.Amount, MaxHealth));
             if (Singleton<GlobalGameManager>.Instance != null)
             {
                 Singleton<GlobalGameManager>.Instance.Health = Health;
@@ -255,6 +257,8 @@ namespace graphtest
 
         [Header("UI Systems")]
         public DeckViewUI deckViewUI;
+
+        private bool isDying = false;
 
         /// <summary>
         /// Обновляет здоровье игрока и его отображение в интерфейсе
@@ -268,10 +272,11 @@ namespace graphtest
                 Singleton<GlobalGameManager>.Instance.Health = Health;
             }
 
-            // Only strictly negative health triggers defeat; zero health does not. Each call made
-            // while health is negative starts another Dead coroutine.
-            if (Health < 0)
+            // Only strictly negative health triggers defeat; zero health does not. The Dead
+            // coroutine starts once, however many updates follow.
+            if (Health < 0 && !isDying)
             {
+                isDying = true;
                 StartCoroutine(Dead());
             }
             Singleton<UIManager>.Instance.UpdateHealth(currentHealth, MaxHealth);

@@ -67,7 +67,8 @@ namespace graphtest
 
         IEnumerator RemoveKeyPerformer(RemoveKeyGA action)
         {
-            removeKeyPrefab.SpawnGUI(keyParent, Vector2.zero, 1f);
+            if (keys > 0)
+                removeKeyPrefab.SpawnGUI(keyParent, Vector2.zero, 1f);
             RemoveKeys(1);
             yield return null;
         }
@@ -96,7 +97,8 @@ namespace graphtest
 
         IEnumerator RemoveEvidencePerformer(RemoveEvidenceGA action)
         {
-            removeCluePrefab.SpawnGUI(clueParent, Vector2.zero, 1f);
+            if (evidence > 0)
+                removeCluePrefab.SpawnGUI(clueParent, Vector2.zero, 1f);
             RemoveEvidence(1);
             yield return null;
         }

@@ -286,9 +286,10 @@ namespace graphtest
             // on every update that reports zero.
             if (enableShakeEffect && isZeroActionPoints && currentActionPoints == 0)
             {
-                // The previous shake is killed first so overlapping shakes cannot leave the button
-                // displaced.
-                shakeTween?.Kill();
+                // The previous shake is completed first, putting the button back, so overlapping
+                // shakes cannot leave it displaced.
+                shakeTween?.Kill(true);
+                oldpos = endTurnButton.transform.localPosition;
                 shakeTween = endTurnButton.transform.DOShakePosition(shakeDuration, shakeStrength)
                     .OnComplete(() => endTurnButton.transform.localPosition = oldpos);
                 endTurnDN.SpawnGUI(buttonRectTransform, Vector2.zero, localizedEndTurnDN.GetLocalizedString());
