@@ -396,7 +396,6 @@ public class ExtendedEventCardSystem : Singleton<ExtendedEventCardSystem>
             }
             
             // Выбираем случайную клетку, которая не занята игроком
-            int attempts = 0;
             graphtest.Cell selectedCell = null;
             
             // Each refused cell leaves the list, so the loop ends once every remaining cell has been
@@ -414,7 +413,6 @@ public class ExtendedEventCardSystem : Singleton<ExtendedEventCardSystem>
                 
                 // Убираем неподходящую клетку и пробуем дальше
                 cellsToUse.RemoveAt(randomIndex);
-                attempts++;
                 selectedCell = null;
             }
             
