@@ -47,7 +47,7 @@ public class MusicManager : Singleton<MusicManager>
 
     private void InitializeAudioSources()
     {
-        // –°–æ–∑–¥–∞–µ–º –æ—Å–Ω–æ–≤–Ω–æ–π –∏—Å—Ç–æ—á–Ω–∏–∫, –µ—Å–ª–∏ –Ω–µ –Ω–∞–∑–Ω–∞—á–µ–Ω –≤—Ä—É—á–Ω—É—é
+        // Создаем основной источник, если не назначен вручную
         if (mainMusicSource == null)
         {
             mainMusicSource = gameObject.AddComponent<AudioSource>();
@@ -57,7 +57,7 @@ public class MusicManager : Singleton<MusicManager>
             mainMusicSource.playOnAwake = false;
         }
 
-        // –°–æ–∑–¥–∞–µ–º –∏—Å—Ç–æ—á–Ω–∏–∫ –¥–ª—è –¥–∂–∏–Ω–≥–ª–æ–≤
+        // Создаем источник для джинглов
         if (jingleSource == null)
         {
             jingleSource = gameObject.AddComponent<AudioSource>();
@@ -68,7 +68,7 @@ public class MusicManager : Singleton<MusicManager>
             jingleSource.volume = jingleVolume;
         }
 
-        // –ù–∞–∑–Ω–∞—á–∞–µ–º –≥—Ä—É–ø–ø—É –º–∏–∫—à–µ—Ä–∞ –µ—Å–ª–∏ –Ω—É–∂–Ω–æ
+        // Назначаем группу микшера если нужно
         if (musicMixerGroup != null)
         {
             mainMusicSource.outputAudioMixerGroup = musicMixerGroup;
@@ -78,7 +78,7 @@ public class MusicManager : Singleton<MusicManager>
 
     private void InitializeJingles()
     {
-        // –ò–Ω–∏—Ü–∏–∞–ª–∏–∑–∏—Ä—É–µ–º —Å–ª–æ–≤–∞—Ä–∏ –¥–ª—è –¥–∂–∏–Ω–≥–ª–æ–≤
+        // Инициализируем словари для джинглов
         foreach (MusicState state in System.Enum.GetValues(typeof(MusicState)))
         {
             // Every state gets an empty list so that later lookups always find a key.
@@ -92,7 +92,7 @@ public class MusicManager : Singleton<MusicManager>
         // also restarts that state's shuffle.
         _musicTracks[state] = new List<AudioClip>(tracks);
         ReshuffleTracks(state);
-        // –ï—Å–ª–∏ —ç—Ç–æ –ø–µ—Ä–≤–∞—è —Ä–µ–≥–∏—Å—Ç—Ä–∞—Ü–∏—è –∏ –µ—ë —Ç—Ä–µ–∫–∏ –¥–ª—è Exploration, –∑–∞–ø—É—Å–∫–∞–µ–º –º—É–∑—ã–∫—É
+        // Если это первая регистрация и её треки для Exploration, запускаем музыку
         if (!_isInitialized && state == MusicState.Exploration && tracks.Count > 0)
         {
             // Only the first Exploration registration that has tracks starts playback. Later calls
@@ -104,7 +104,7 @@ public class MusicManager : Singleton<MusicManager>
 
     private void StartExplorationMusic()
     {
-        // –í—ã–∑—ã–≤–∞–µ–º –ø–µ—Ä–µ—Ö–æ–¥ –Ω–∞ –ú–∏—Ä –µ—â–µ —Ä–∞–∑ –Ω–æ —Ç–æ–ª—å–∫–æ –ø–æ—Å–ª–µ —Ç–æ–≥–æ, –∫–∞–∫ —É–∂–µ –∑–∞–≥—Ä—É–∑–∏–ª–∞—Å—å –º—É–∑—ã–∫–∞ –ø–µ—Ä–≤–æ–≥–æ —É—Ä–æ–≤–Ω—è
+        // Вызываем переход на Мир еще раз но только после того, как уже загрузилась музыка первого уровня
         _currentState = MusicState.Exploration;
 
         AudioClip firstTrack = GetNextTrack(MusicState.Exploration);
@@ -151,7 +151,7 @@ public class MusicManager : Singleton<MusicManager>
         // track.
         if (_currentState == newState) return;
 
-        // –û—Å—Ç–∞–Ω–∞–≤–ª–∏–≤–∞–µ–º —Ç–µ–∫—É—â–∏–µ –ø—Ä–æ—Ü–µ—Å—Å—ã
+        // Останавливаем текущие процессы
         if (_currentFadeCoroutine != null)
             StopCoroutine(_currentFadeCoroutine);
 
@@ -162,7 +162,7 @@ public class MusicManager : Singleton<MusicManager>
         // fade-out, so the latest state decides which track follows.
         _currentState = newState;
 
-        // –ü–∞—Ä–∞–ª–ª–µ–ª—å–Ω–∞—è –ª–æ–≥–∏–∫–∞ –¥–ª—è –±–æ–µ–≤–æ–π –º—É–∑—ã–∫–∏
+        // Параллельная логика для боевой музыки
         if (newState == MusicState.Combat)
         {
             // For Combat, the jingle starts at once while the main music fades out at the same
@@ -171,7 +171,7 @@ public class MusicManager : Singleton<MusicManager>
             return;
         }
 
-        // –î–ª—è –¥—Ä—É–≥–∏—Ö —Å–æ—Å—Ç–æ—è–Ω–∏–π –æ—Å—Ç–∞–≤–ª—è–µ–º –ø—Ä–µ–∂–Ω—é—é –ª–æ–≥–∏–∫—É
+        // Для других состояний оставляем прежнюю логику
         if (newState == MusicState.Victory || newState == MusicState.Defeat)
         {
             PlayJingleTransition(newState);
@@ -190,7 +190,7 @@ public class MusicManager : Singleton<MusicManager>
 
     private void PlayCombatTransitionParallel()
     {
-        // –ó–∞–ø—É—Å–∫–∞–µ–º –¥–∂–∏–Ω–≥–ª –Ω–µ–º–µ–¥–ª–µ–Ω–Ω–æ
+        // Запускаем джингл немедленно
         AudioClip jingle = GetRandomJingle(MusicState.Combat);
         if (jingle != null)
         {
@@ -198,16 +198,16 @@ public class MusicManager : Singleton<MusicManager>
             jingleSource.Play();
         }
 
-        // –ü–∞—Ä–∞–ª–ª–µ–ª—å–Ω–æ –Ω–∞—á–∏–Ω–∞–µ–º –ø–µ—Ä–µ—Ö–æ–¥ –º—É–∑—ã–∫–∏ - –ù–ï –∂–¥–µ–º –∫–æ–Ω–µ—Ü –¥–∂–∏–Ω–≥–ª–∞
+        // Параллельно начинаем переход музыки - НЕ ждем конец джингла
         _currentTransitionCoroutine = StartCoroutine(TransitionToCombatParallel());
     }
 
     private IEnumerator TransitionToCombatParallel()
     {
-        // –ë—ã—Å—Ç—Ä—ã–π —Ñ–µ–π–¥ –æ—Å–Ω–æ–≤–Ω–æ–π –º—É–∑—ã–∫–∏
+        // Быстрый фейд основной музыки
         yield return FadeAudioSource(mainMusicSource, fadeOutTime, 0f);
 
-        // –ó–∞–ø—É—Å–∫–∞–µ–º –±–æ–µ–≤—É—é –º—É–∑—ã–∫—É
+        // Запускаем боевую музыку
         AudioClip nextTrack = GetNextTrack(MusicState.Combat);
         if (nextTrack != null)
         {
@@ -235,7 +235,7 @@ public class MusicManager : Singleton<MusicManager>
     /// </summary>
     private void PlayJingleTransition(MusicState newState)
     {
-        // –î–ª—è –ø–æ–±–µ–¥—ã/–ø–æ—Ä–∞–∂–µ–Ω–∏—è –æ—Å—Ç–∞–≤–ª—è–µ–º —Å—Ç–∞—Ä—É—é –ª–æ–≥–∏–∫—É
+        // Для победы/поражения оставляем старую логику
         AudioClip jingle = GetRandomJingle(newState);
         if (jingle != null)
         {
@@ -249,19 +249,19 @@ public class MusicManager : Singleton<MusicManager>
 
     private IEnumerator PlayJingleTransitionRoutine(AudioClip jingle, MusicState targetState)
     {
-        // –ë—ã—Å—Ç—Ä—ã–π —Ñ–µ–π–¥ –æ—Å–Ω–æ–≤–Ω–æ–π –º—É–∑—ã–∫–∏
+        // Быстрый фейд основной музыки
         yield return FadeAudioSource(mainMusicSource, fadeOutTime, 0f);
 
-        // –ó–∞–ø—É—Å–∫–∞–µ–º –¥–∂–∏–Ω–≥–ª
+        // Запускаем джингл
         jingleSource.clip = jingle;
         // The following wait uses the clip length in scaled time, so it stretches or stops with
         // Time.timeScale.
         jingleSource.Play();
 
-        // –ñ–¥–µ–º –æ–∫–æ–Ω—á–∞–Ω–∏—è –¥–∂–∏–Ω–≥–ª–∞
+        // Ждем окончания джингла
         yield return new WaitForSeconds(jingle.length);
 
-        // –ó–∞–ø—É—Å–∫–∞–µ–º –º—É–∑—ã–∫—É –Ω–æ–≤–æ–≥–æ —Å–æ—Å—Ç–æ—è–Ω–∏—è
+        // Запускаем музыку нового состояния
         AudioClip nextTrack = GetNextTrack(targetState);
         if (nextTrack != null)
         {
@@ -273,29 +273,29 @@ public class MusicManager : Singleton<MusicManager>
 
     private IEnumerator PlayJingleRoutine(AudioClip jingle)
     {
-        // –í—Ä–µ–º–µ–Ω–Ω–æ –ø—Ä–∏–≥–ª—É—à–∞–µ–º –æ—Å–Ω–æ–≤–Ω—É—é –º—É–∑—ã–∫—É
+        // Временно приглушаем основную музыку
         float originalVolume = _baseVolume;
         // The main music ducks to 30% of the base volume over 0.3 s and then fades back to it,
         // e.g. 0.8 to 0.24 and back to 0.8, even when an earlier jingle still holds it ducked.
         yield return StartCoroutine(FadeAudioSource(mainMusicSource, 0.3f, originalVolume * 0.3f));
 
-        // –ó–∞–ø—É—Å–∫–∞–µ–º –¥–∂–∏–Ω–≥–ª
+        // Запускаем джингл
         jingleSource.clip = jingle;
         jingleSource.Play();
 
-        // –ñ–¥–µ–º –æ–∫–æ–Ω—á–∞–Ω–∏—è
+        // Ждем окончания
         yield return new WaitForSeconds(jingle.length);
 
-        // –í–æ–∑–≤—Ä–∞—â–∞–µ–º –≥—Ä–æ–º–∫–æ—Å—Ç—å –æ—Å–Ω–æ–≤–Ω–æ–π –º—É–∑—ã–∫–µ
+        // Возвращаем громкость основной музыке
         yield return StartCoroutine(FadeAudioSource(mainMusicSource, 0.3f, originalVolume));
     }
 
     private IEnumerator FadeToNewState()
     {
-        // –ë—ã—Å—Ç—Ä—ã–π —Ñ–µ–π–¥ –æ—Å–Ω–æ–≤–Ω–æ–π –º—É–∑—ã–∫–∏
+        // Быстрый фейд основной музыки
         yield return FadeAudioSource(mainMusicSource, fadeOutTime, 0f);
 
-        // –ï—Å–ª–∏ –Ω–æ–≤–æ–µ —Å–æ—Å—Ç–æ—è–Ω–∏–µ - –Ω–µ —Ç–∏—à–∏–Ω–∞, –∑–∞–ø—É—Å–∫–∞–µ–º –º—É–∑—ã–∫—É
+        // Если новое состояние - не тишина, запускаем музыку
         if (_currentState != MusicState.NoMusic)
         {
             AudioClip nextTrack = GetNextTrack(_currentState);
@@ -343,7 +343,7 @@ public class MusicManager : Singleton<MusicManager>
     {
         if (state == MusicState.NoMusic) return null;
 
-        // –ï—Å–ª–∏ –æ—á–µ—Ä–µ–¥—å –ø—É—Å—Ç–∞, —Å–æ–∑–¥–∞–µ–º –Ω–æ–≤—É—é
+        // Если очередь пуста, создаем новую
         if (!_shuffleQueues.ContainsKey(state) || _shuffleQueues[state].Count == 0)
         {
             // An empty queue is refilled with a fresh shuffle, so every track plays once per cycle
@@ -351,7 +351,7 @@ public class MusicManager : Singleton<MusicManager>
             ReshuffleTracks(state);
         }
 
-        // –ï—Å–ª–∏ —Ç—Ä–µ–∫–æ–≤ –Ω–µ—Ç - –≤–æ–∑–≤—Ä–∞—â–∞–µ–º null
+        // Если треков нет - возвращаем null
         if (!_shuffleQueues.TryGetValue(state, out var queue) || !(queue?.Count > 0))
         {
             return null;
@@ -377,7 +377,7 @@ public class MusicManager : Singleton<MusicManager>
     /// </summary>
     private void Update()
     {
-        // –ê–≤—Ç–æ–ø–µ—Ä–µ—Ö–æ–¥ –∫ —Å–ª–µ–¥—É—é—â–µ–º—É —Ç—Ä–µ–∫—É (–Ω–µ –¥–ª—è —Ç–∏—à–∏–Ω—ã)
+        // Автопереход к следующему треку (не для тишины)
         if (_currentState != MusicState.NoMusic && !mainMusicSource.isPlaying &&
             mainMusicSource.clip != null && !jingleSource.isPlaying)
         {
