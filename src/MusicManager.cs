@@ -171,7 +171,7 @@ public class MusicManager : Singleton<MusicManager>
             return;
         }
 
-        // Для других состояний оставляем прежнюю логику
+        // Для других состояний
         if (newState == MusicState.Victory || newState == MusicState.Defeat)
         {
             PlayJingleTransition(newState);
@@ -235,7 +235,7 @@ public class MusicManager : Singleton<MusicManager>
     /// </summary>
     private void PlayJingleTransition(MusicState newState)
     {
-        // Для победы/поражения оставляем старую логику
+        // Для победы/поражения
         AudioClip jingle = GetRandomJingle(newState);
         if (jingle != null)
         {
