@@ -23,7 +23,6 @@ public static class ListExtensions
     public static T DrawSpecial<T>(this List<T> list, int index)
     {
         if (list.Count == 0) return default;
-        T item = list[index];
-        return item;
+        return list[index];
     }
 }
