@@ -9,7 +9,6 @@ public static class TooltipPositioner
     public static Vector2 CalculatePosition(Vector2 targetCenter, Vector2 tooltipSize, TooltipPosition preferredPosition)
     {
         Vector2 screenBounds = new Vector2(Screen.width, Screen.height);
-        Vector2 halfSize = tooltipSize / 2;
         
         // Рассчитываем позицию для каждого направления
         Vector2 position = GetPositionForDirection(targetCenter, tooltipSize, preferredPosition);
