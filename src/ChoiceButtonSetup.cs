@@ -62,14 +62,14 @@ public class ChoiceButtonSetup : MonoBehaviour
     }
     
     public void ChoiceSetup(string text, ExtendedCardChoice choice, GameObject parent, 
-        SpriteRenderer cardSprite, GameObject cnoicesPanel)
+        SpriteRenderer cardSprite, GameObject choicesPanel)
     {
         textLine.text = text;
         cardChoice = choice;
         // These fields overwrite the serialized values, so ChoiceSetup has to run before Execute.
         parentObject = parent;
         parentCardSprite = cardSprite;
-        panelObject = cnoicesPanel;
+        panelObject = choicesPanel;
         
         UpdateButtonAvailability();
         UpdateSkillCheckBadge();
