@@ -131,15 +131,15 @@ public class ExtendedEventCardSystem : Singleton<ExtendedEventCardSystem>
     private IEnumerator ChangeHeroHealthPerformer(ChangeHeroHealthGA changeHealthGA)
     {
         graphtest.Player player = graphtest.GameManager.Instance.player;
-        int healthChange = player.Health;
-        healthChange += changeHealthGA.HealthChange;
-        healthChange = Mathf.Min(healthChange, player.MaxHealth);
+        int newHealth = player.Health;
+        newHealth += changeHealthGA.HealthChange;
+        newHealth = Mathf.Min(newHealth, player.MaxHealth);
         bool deathResistencePopup = false;
         // Lethal changes are not clamped, so health can drop below zero and open the defeat
         // screen.
-        if ( healthChange <= 0 && !changeHealthGA.Lethal ) { healthChange = 1; deathResistencePopup=true; }
+        if ( newHealth <= 0 && !changeHealthGA.Lethal ) { newHealth = 1; deathResistencePopup=true; }
 
-        player.Health = healthChange;
+        player.Health = newHealth;
         player.UpdateHealth(player.Health);
             
         // A change of zero takes the damage branch, so it plays the hurt sound and the feedback
@@ -277,15 +277,15 @@ public class ExtendedEventCardSystem : Singleton<ExtendedEventCardSystem>
                 }
                 
                 // Фильтруем клетки (исключаем занятые игроком)
-                List<graphtest.Cell> availableCells2 = FilterCellsWithoutPlayer(spawnEnemiesGA.TargetCells);
+                List<graphtest.Cell> cellsToSpreadOver = FilterCellsWithoutPlayer(spawnEnemiesGA.TargetCells);
                 
-                if (availableCells2.Count == 0)
+                if (cellsToSpreadOver.Count == 0)
                 {
                     Debug.LogWarning("No valid cells for spawning (all occupied by player)");
                     break;
                 }
                 
-                SpawnEnemiesInDifferentCells(spawnEnemiesGA.EnemiesToSpawn, availableCells2);
+                SpawnEnemiesInDifferentCells(spawnEnemiesGA.EnemiesToSpawn, cellsToSpreadOver);
                 break;
                 
             // This mode does its own checks and does not filter out the player's cell first.
@@ -519,15 +519,15 @@ public class ExtendedEventCardSystem : Singleton<ExtendedEventCardSystem>
         if (SceneController.Instance != null)
         {
             // Используем SceneController для перехода между сценами
-            var pl = SceneController.Instance.NewTransition();
+            var transition = SceneController.Instance.NewTransition();
             // Unloads Game and loads the target scene through the SceneController transition; the
             // fallback loads the scene directly by name instead.
-            pl.Unload("Game");
-            pl.Load("Game", loadSceneGA.SceneName, true);
-            pl.WithClearUnusedAssets();
+            transition.Unload("Game");
+            transition.Load("Game", loadSceneGA.SceneName, true);
+            transition.WithClearUnusedAssets();
             if (loadSceneGA.UseOverlay)
-                pl.WithOverlay();
-            yield return pl.Perform();
+                transition.WithOverlay();
+            yield return transition.Perform();
         }
         else
         {
