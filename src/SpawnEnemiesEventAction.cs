@@ -89,7 +89,7 @@ public class SpawnEnemiesEventAction : EventGameAction
         Dictionary<EnemyData, graphtest.Cell> groupPlacements = new Dictionary<EnemyData, graphtest.Cell>();
         List<EnemyData> allEnemies = new List<EnemyData>();
         
-        var assignedSpecificCells = new List<graphtest.Cell>();
+        var assignedCells = new List<graphtest.Cell>();
         
         for (int groupIndex = 0; groupIndex < enemyGroupsToSpawn.Count; groupIndex++)
         {
@@ -103,12 +103,12 @@ public class SpawnEnemiesEventAction : EventGameAction
                 targetCell = graphManager.GetCellTypeById(group.specificCellID);
                 if (targetCell != null)
                 {
-                    if (assignedSpecificCells.Contains(targetCell))
+                    if (assignedCells.Contains(targetCell))
                     {
                         Debug.LogError($"Cell {group.specificCellID} is already assigned to another group! Each group must have unique cell.");
                         return null; // Прерываем выполнение
                     }
-                    assignedSpecificCells.Add(targetCell);
+                    assignedCells.Add(targetCell);
                     availableCells.Remove(targetCell);
                 }
             }
@@ -123,7 +123,7 @@ public class SpawnEnemiesEventAction : EventGameAction
                 
                 int randomIndex = Random.Range(0, availableCells.Count);
                 targetCell = availableCells[randomIndex];
-                assignedSpecificCells.Add(targetCell);
+                assignedCells.Add(targetCell);
                 availableCells.RemoveAt(randomIndex);
             }
             
