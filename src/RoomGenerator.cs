@@ -123,18 +123,18 @@ public class RoomGenerator : MonoBehaviour
 
     RoomInstance CreateRoomInstance(RoomPrefabComponent prefab, Vector2Int origin)
     {
-        GameObject obj = Instantiate(prefab.gameObject, transform);
+        GameObject roomObject = Instantiate(prefab.gameObject, transform);
         // The suffix is placedRooms.Count before the add, so it matches the room's index in
         // placedRooms.
-        obj.name = prefab.name + $"_{placedRooms.Count}";
+        roomObject.name = prefab.name + $"_{placedRooms.Count}";
         // Grid x maps to world x and grid y maps to world z, one unit per cell. The position is
         // set in world space, so the generator's own position does not shift the rooms.
-        obj.transform.position = new Vector3(origin.x, 0, origin.y);
+        roomObject.transform.position = new Vector3(origin.x, 0, origin.y);
 
         RoomInstance inst = new RoomInstance
         {
             Prefab = prefab,
-            GameObject = obj,
+            GameObject = roomObject,
             Origin = origin
         };
 
