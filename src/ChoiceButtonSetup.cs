@@ -252,7 +252,7 @@ public class ChoiceButtonSetup : MonoBehaviour
                     return; // Не выполняем выбор
                 }
             }
-            // НОВАЯ ПРОВЕРКА: Требуемый ГЕРОЙ
+            // ПРОВЕРКА: Требуемый ГЕРОЙ
             if (cardChoice.requiredHero != null)
             {
                 HeroData currentHero = GameManager.Instance.player?.heroData;

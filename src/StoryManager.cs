@@ -112,7 +112,7 @@ public class StoryManager : Singleton<StoryManager>
         Debug.Log("=== STORY MANAGER DECKS INITIALIZED ===");
     }
 
-    // === НОВЫЕ МЕТОДЫ ДЛЯ ОЧИСТКИ ===
+    // === МЕТОДЫ ДЛЯ ОЧИСТКИ ===
     public void ClearContactDeck()
     {
         contactDeck.Clear();
