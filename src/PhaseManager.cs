@@ -268,9 +268,6 @@ public class PhaseManager : Singleton<PhaseManager>
         {
             Debug.Log($"Условие для разрешения интриги выполнено: хаос {ChaosManager.Instance.GetCurrentChaos()}/{ChaosManager.Instance.GetMaxChaos()}");
         
-            // Fetched but not used afterwards.
-            IntrigueCardData intrigueCard = Singleton<StoryManager>.Instance.GetCurrentIntrigueCard();
-        
             Singleton<StoryManager>.Instance.ResolveCurrentIntrigue();
         
             yield return new WaitUntil(() => !Singleton<EventStateManager>.Instance.IsEventActive);

@@ -157,8 +157,6 @@ public class RewardUI : MonoBehaviour
             selectedCanvasGroup = selectedCard.gameObject.AddComponent<CanvasGroup>();
         }
 
-        float originalAlpha = selectedCanvasGroup.alpha;
-
         selectedCardSequence.Join(selectedCard.transform.DOMove(deckPoint.position, flyDuration).SetEase(Ease.OutQuart));
         selectedCardSequence.Join(selectedCard.transform.DOScale(0f, flyDuration).SetEase(Ease.OutQuart));
 
