@@ -96,13 +96,13 @@ public class RewardUI : MonoBehaviour
         {
             // Draws from a copy without replacement, so no card repeats and the caller's list is
             // left unchanged.
-            List<CardData> tempList = new List<CardData>(availableRewards);
+            List<CardData> remainingRewards = new List<CardData>(availableRewards);
             for (int i = 0; i < cardsToShow; i++)
             {
-                if (tempList.Count == 0) break;
-                int randomIndex = UnityEngine.Random.Range(0, tempList.Count);
-                rewardsToShow.Add(tempList[randomIndex]);
-                tempList.RemoveAt(randomIndex);
+                if (remainingRewards.Count == 0) break;
+                int randomIndex = UnityEngine.Random.Range(0, remainingRewards.Count);
+                rewardsToShow.Add(remainingRewards[randomIndex]);
+                remainingRewards.RemoveAt(randomIndex);
             }
         }
 
