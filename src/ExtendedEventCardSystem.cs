@@ -206,7 +206,7 @@ public class ExtendedEventCardSystem : Singleton<ExtendedEventCardSystem>
             // Приоритет 1: специфичная клетка из группы
             if (group.specificCellID >= 0)
             {
-                groupCell = graphtest.GraphManager.Instance.GetCellTypeById(group.specificCellID);
+                groupCell = graphtest.GraphManager.Instance.GetCellById(group.specificCellID);
                 // A specific cell is used only if it is still free; otherwise the group falls back
                 // to a random free cell.
                 if (groupCell != null && availableCells.Contains(groupCell))

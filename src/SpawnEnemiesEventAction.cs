@@ -44,7 +44,7 @@ public class SpawnEnemiesEventAction : EventGameAction
         // Duplicate IDs give duplicate entries.
         foreach (int cellId in cellIDs)
         {
-            graphtest.Cell cell = graphManager.GetCellTypeById(cellId);
+            graphtest.Cell cell = graphManager.GetCellById(cellId);
             if (cell != null)
             {
                 targetCells.Add(cell);
@@ -100,7 +100,7 @@ public class SpawnEnemiesEventAction : EventGameAction
             
             if (useSpecificCellIDs && group.specificCellID >= 0)
             {
-                targetCell = graphManager.GetCellTypeById(group.specificCellID);
+                targetCell = graphManager.GetCellById(group.specificCellID);
                 if (targetCell != null)
                 {
                     if (assignedCells.Contains(targetCell))

@@ -38,7 +38,7 @@ namespace graphtest
         /// <summary>
         /// The scene's cell with this cellId, or null if there is none.
         /// </summary>
-        public Cell GetCellTypeById(int cellId)
+        public Cell GetCellById(int cellId)
         {
             foreach (Cell cell in FindObjectsOfType<Cell>())
             {
