@@ -177,7 +177,7 @@ namespace graphtest
             isAppearing = true;
             
             // Store original position
-            Vector3 targetPosition = transform.position;
+            Vector3 originalPosition = transform.position;
             // The fall starts above the current position, but the fall and the slide both end at
             // the cell's slot for this enemy.
             Vector3 finalPosition = currentCell != null ? 
@@ -195,7 +195,7 @@ namespace graphtest
             switch (data.appearanceSettings.appearanceType)
             {
                 case EnemyAppearanceSettings.AppearanceType.FallFromHeight:
-                    transform.position = targetPosition + Vector3.up * data.appearanceSettings.fallHeight;
+                    transform.position = originalPosition + Vector3.up * data.appearanceSettings.fallHeight;
                     break;
                 case EnemyAppearanceSettings.AppearanceType.ScaleFromZero:
                     transform.localScale = Vector3.zero;
