@@ -420,7 +420,7 @@ namespace graphtest
 
 			// Если есть игрок или несколько врагов - нужна сложная логика
 			// Сначала назначаем позиции врагам, которые уже находятся на своих позициях
-			List<Enemy> enemiesToPlace = new List<Enemy>();
+			List<Enemy> enemiesInPlace = new List<Enemy>();
 			List<Enemy> enemiesToMove = new List<Enemy>();
 
 			// Проходим по всем врагам
@@ -439,7 +439,7 @@ namespace graphtest
 						// Враг уже на своей позиции, резервируем её
 						enemyPositions[enemy] = j;
 						occupiedPositions[j] = true;
-						enemiesToPlace.Add(enemy);
+						enemiesInPlace.Add(enemy);
 						placed = true;
 						break;
 					}
