@@ -35,8 +35,6 @@ namespace graphtest
             // run.
             isActive = false;
 
-            Renderer renderer = GetComponent<Renderer>();
-
             Debug.Log("Враг побежден!"); 
             
             // Помечаем, что событие завершено
