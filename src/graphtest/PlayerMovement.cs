@@ -219,14 +219,7 @@ namespace graphtest
                 {
                     yield return StartCoroutine(Singleton<EnemyManager>.Instance.HandleCombatOnCell(nextCell));
                     nextCell.TriggerCellEvents();
-                    if (isMoving)
-                    {
-                        break;
-                    }
-                    else
-                    {
-                        break;
-                    }
+                    break;
                 }
 
                 nextCell.TriggerCellEvents();
