@@ -39,10 +39,10 @@ public class MatchSetupSystem : Singleton<MatchSetupSystem>
     public int countOfCardsInHand = 5;
 
     public HeroView hero;
-    public static System.Action OnBattleVictory; // üî• –°–û–ë–´–¢–ò–ï –ü–û–ë–ï–î–´
+    public static System.Action OnBattleVictory; // СОБЫТИЕ ПОБЕДЫ
 
     public bool isBattle = false;
-    public bool AlternativeView = false; // –≤–∏–¥ —Ä–∞–∑–º–µ—Ä–Ω—ã–π –∏–ª–∏ –±–µ–∑ —Ä–∞–∑–º–µ—Ä–∞
+    public bool AlternativeView = false; // вид размерный или без размера
     
     [SerializeField] private bool isPlayerTurnInBattle = false;
     
@@ -92,7 +92,7 @@ public class MatchSetupSystem : Singleton<MatchSetupSystem>
     {
         // This must run first. It destroys every EnemyView and CardView left in the scene and
         // kills all DOTween tweens, so any tween started before this line would be cut off.
-        CleanupPreviousBattle(); // üî¥ –§–ò–ö–° –£–¢–ï–ß–ï–ö
+        CleanupPreviousBattle(); // ФИКС УТЕЧЕК
         
         // perks
 
@@ -116,7 +116,7 @@ public class MatchSetupSystem : Singleton<MatchSetupSystem>
         // battle's victory or defeat.
         defeat = false;
         isBattle = true;
-        // –°–±—Ä–∞—Å—ã–≤–∞–µ–º —Ñ–ª–∞–≥ –æ–∫–æ–Ω—á–∞–Ω–∏—è –±–æ—è
+        // Сбрасываем флаг окончания боя
         MusicManager.Instance.ChangeMusicState(MusicState.Combat);
 
         graphtest.GameManager.Instance.IsBattleFinished = false;
@@ -154,8 +154,8 @@ public class MatchSetupSystem : Singleton<MatchSetupSystem>
         // back.
         hero = HeroSystem.Instance.Setup(player.heroData, player.Health, AlternativeView);
 
-        // ‚≠ê –ì–õ–ê–í–ù–´–ï –£–ü–†–û–©–ï–ù–ò–Ø:
-        // 1. –ü–µ—Ä–µ–¥–∞–µ–º –≤—Å–µ—Ö –≤—Ä–∞–≥–æ–≤, –≤—ã–±—Ä–∞–Ω–Ω—ã—Ö –¥–ª—è –±–æ—è
+        // ⭐ ГЛАВНЫЕ УПРОЩЕНИЯ:
+        // 1. Передаем всех врагов, выбранных для боя
         EnemySystem.Instance.Setup(enemyDatas, globalEnemies);
 
         CardSystem.Instance.Setup(player.deck);
@@ -164,7 +164,7 @@ public class MatchSetupSystem : Singleton<MatchSetupSystem>
     }
     private void CleanupPreviousBattle()
     {
-        // –û—á–∏—â–∞–µ–º –ø—Ä–µ–¥—ã–¥—É—â–∏–π –≥–µ—Ä–æ–π - –¢–û–õ–¨–ö–û –≠–§–§–ï–ö–¢–´
+        // Очищаем предыдущий герой - ТОЛЬКО ЭФФЕКТЫ
         if (hero != null)
         {
             var heroCombatant = hero.GetComponent<CombatantView>();
@@ -174,7 +174,7 @@ public class MatchSetupSystem : Singleton<MatchSetupSystem>
             }
         }
 
-        // –û—á–∏—â–∞–µ–º –ø—Ä–µ–¥—ã–¥—É—â–∏—Ö –≤—Ä–∞–≥–æ–≤
+        // Очищаем предыдущих врагов
         var allEnemies = FindObjectsOfType<EnemyView>();
         // Every EnemyView in the scene is destroyed, not only the ones tracked in currentEnemies.
         foreach (var enemy in allEnemies)
@@ -191,7 +191,7 @@ public class MatchSetupSystem : Singleton<MatchSetupSystem>
         }
         currentEnemies.Clear();
 
-        // –û—á–∏—â–∞–µ–º –∫–∞—Ä—Ç—ã –≤ —Ä—É–∫–µ
+        // Очищаем карты в руке
         if (CardSystem.Instance != null)
         {
             var oldCardViews = FindObjectsOfType<CardView>();
@@ -204,7 +204,7 @@ public class MatchSetupSystem : Singleton<MatchSetupSystem>
             }
         }
 
-        // –£–±–∏–≤–∞–µ–º –≤—Å–µ –∞–Ω–∏–º–∞—Ü–∏–∏ DOTween
+        // Убиваем все анимации DOTween
         DOTween.KillAll();
     }
 
@@ -232,7 +232,7 @@ public class MatchSetupSystem : Singleton<MatchSetupSystem>
 
         PerkSystem.Instance.ClearAllPerks();
 
-        // –û—á–∏—â–∞–µ–º –≥–µ—Ä–æ—è - –¢–û–õ–¨–ö–û –≠–§–§–ï–ö–¢–´
+        // Очищаем героя - ТОЛЬКО ЭФФЕКТЫ
         if (hero != null)
         {
             var heroCombatant = hero.GetComponent<CombatantView>();
@@ -242,7 +242,7 @@ public class MatchSetupSystem : Singleton<MatchSetupSystem>
             }
         }
 
-        // –û—á–∏—â–∞–µ–º –≤—Å–µ—Ö –≤—Ä–∞–≥–æ–≤
+        // Очищаем всех врагов
         var allEnemies = FindObjectsOfType<EnemyView>();
         // Enemies only lose their status effects here. Their objects are destroyed by the cleanup
         // at the start of the next SetupBattle.
@@ -288,7 +288,7 @@ public class MatchSetupSystem : Singleton<MatchSetupSystem>
 
         MusicManager.Instance.ChangeMusicState(MusicState.Exploration);
 
-        // –ó–∞–ø—É—Å–∫–∞–µ–º —Å–æ–±—ã—Ç–∏–µ —Å –Ω–µ–±–æ–ª—å—à–æ–π –∑–∞–¥–µ—Ä–∂–∫–æ–π
+        // Запускаем событие с небольшой задержкой
         StartCoroutine(TriggerPendingEventDelayed());
     }
 
@@ -337,7 +337,7 @@ public class MatchSetupSystem : Singleton<MatchSetupSystem>
         Victory();
         yield return new WaitForSeconds(1f);
 
-        EndOfBattle(); // –í—ã—Ö–æ–¥ –∏–∑ –±–æ—è
+        EndOfBattle(); // Выход из боя
 
         if (graphtest.GameManager.Instance != null)
         {

@@ -32,7 +32,7 @@ public class PlayCardGA : GameAction
 	/// <summary>
 	/// Initializes a new instance of the PlayCardGA class.
 	/// </summary>
-	/// <param name="card">Тhe card to be played.</param>
+	/// <param name="card">The card to be played.</param>
 	/// <param name="target">The target for the card.</param>
 	public PlayCardGA(Card card, EnemyView target)
 	{

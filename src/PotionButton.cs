@@ -45,7 +45,7 @@ public class PotionButton : MonoBehaviour
         // without a per-frame check.
         UpdateState();
 
-        // –ü–µ—Ä–∏–æ–¥–∏—á–µ—Å–∫–∏ –ø—Ä–æ–≤–µ—Ä—è–µ–º –≤–æ–∑–º–æ–∂–Ω–æ—Å—Ç—å –∏—Å–ø–æ–ª—å–∑–æ–≤–∞–Ω–∏—è
+        // Периодически проверяем возможность использования
         StartCoroutine(CheckCanUse());
     }
 
@@ -73,7 +73,7 @@ public class PotionButton : MonoBehaviour
             return;
         }
 
-        // –û–ø—Ä–µ–¥–µ–ª—è–µ–º —Ü–µ–ª—å –¥–ª—è –æ—Ç–æ–±—Ä–∞–∂–µ–Ω–∏—è —ç—Ñ—Ñ–µ–∫—Ç–∞
+        // Определяем цель для отображения эффекта
         bool isBattle = MatchSetupSystem.Instance.isBattle;
         // Outside battle the effect has no animation targets. In battle it plays on the hero view.
         List<CombatantView> animationTargets = null; 
