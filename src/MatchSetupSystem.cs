@@ -92,7 +92,7 @@ public class MatchSetupSystem : Singleton<MatchSetupSystem>
     {
         // This must run first. It destroys every EnemyView and CardView left in the scene and
         // kills all DOTween tweens, so any tween started before this line would be cut off.
-        CleanupPreviousBattle(); // ФИКС УТЕЧЕК
+        CleanupPreviousBattle();
         
         // perks
 
@@ -154,8 +154,7 @@ public class MatchSetupSystem : Singleton<MatchSetupSystem>
         // back.
         hero = HeroSystem.Instance.Setup(player.heroData, player.Health, AlternativeView);
 
-        // ⭐ ГЛАВНЫЕ УПРОЩЕНИЯ:
-        // 1. Передаем всех врагов, выбранных для боя
+        // Передаем всех врагов, выбранных для боя
         EnemySystem.Instance.Setup(enemyDatas, globalEnemies);
 
         CardSystem.Instance.Setup(player.deck);
