@@ -10,10 +10,10 @@ public class HeroView : CombatantView
     /// <summary>
     /// Subscribes on every call, so call it once per view; OnDestroy removes only one subscription.
     /// </summary>
-    public void Setup(HeroData heroData, int CurrentHealth, bool alternativeView)
+    public void Setup(HeroData heroData, int currentHealth, bool alternativeView)
     {
         // Configure all values in one call
-        SetupBase(CurrentHealth, heroData.Health, alternativeView ? heroData.BattleImageAlternative : heroData.BattleImage, heroData.Hurt);
+        SetupBase(currentHealth, heroData.Health, alternativeView ? heroData.BattleImageAlternative : heroData.BattleImage, heroData.Hurt);
 
         // Health change handling for hero panel
         OnHealthChanged += HandleHealthChanged;
