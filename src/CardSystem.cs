@@ -207,7 +207,7 @@ public class CardSystem : Singleton<CardSystem>
             Effect effect = playCardGA.Card.ManualTargetEffect;
             List<CombatantView> targets = new()
             {
-                (CombatantView)playCardGA.ManualTarget
+                playCardGA.ManualTarget
             };
             PerformEffectGA performEffectGA = new(effect, targets);
             ActionSystem.Instance.AddReaction(performEffectGA);
