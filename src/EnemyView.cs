@@ -74,8 +74,7 @@ public class EnemyView : CombatantView
         if (enemyData.ActionSequence == null || enemyData.ActionSequence.Count == 0) return null;
 
         // Reading does not advance the sequence; only AdvanceActionIndex moves the index.
-        EnemyActionSet set = enemyData.ActionSequence[currentActionIndex];
-        return set;
+        return enemyData.ActionSequence[currentActionIndex];
     }
     public void ResetPlanningFlag()
     {
