@@ -407,7 +407,7 @@ public class MatchSetupSystem : Singleton<MatchSetupSystem>
     void CanvasSwitch(CanvasGroup group, bool turnOn)
     {
         group.alpha = turnOn ? 1 : 0;
-        group.blocksRaycasts = turnOn ? true : false;
-        group.interactable = turnOn ? true : false;
+        group.blocksRaycasts = turnOn;
+        group.interactable = turnOn;
     }
 }
