@@ -158,7 +158,7 @@ public class GlobalGameManager : Singleton<GlobalGameManager>
         if (UIManager.Instance != null)
         {
             UIManager.Instance.UpdateHealth(Health, MaxHealth);
-            UIManager.Instance.UpdageCharacteristics(player);
+            UIManager.Instance.UpdateCharacteristics(player);
         }
         
         Debug.Log($"Player synced with GlobalGameManager. Health: {Health}/{MaxHealth}");

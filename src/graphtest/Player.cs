@@ -367,7 +367,7 @@ namespace graphtest
             SaveToGlobalGameManager();
             if (Singleton<UIManager>.Instance != null)
             {
-                Singleton<UIManager>.Instance.UpdageCharacteristics(this);
+                Singleton<UIManager>.Instance.UpdateCharacteristics(this);
             }
         }
     }

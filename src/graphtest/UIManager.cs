@@ -348,7 +348,7 @@ namespace graphtest
             }
         }
 
-        public void UpdageCharacteristics(Player player)
+        public void UpdateCharacteristics(Player player)
         {
             if (strenghtText != null)
             {
